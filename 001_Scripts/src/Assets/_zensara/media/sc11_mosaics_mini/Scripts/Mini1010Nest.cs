@@ -1,0 +1,5 @@
+using UnityEngine;
+ 
+public class Mini1010Nest : MonoBehaviour {
+	public GameObject Block;
+}

@@ -1,0 +1,502 @@
+using System.IO;
+using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
+using Evberio.Painting;
+
+
+public class Config : MonoBehaviour {
+
+	// points
+	public static ImportedObject[] Points;
+
+	// cards
+	public static ImportedObject[] Cards;
+
+	// decor
+	public static ImportedObject[][] Decorations;
+
+	// upgraded
+	public static UpgradedObject[] Upgrades;
+
+	// strips
+	public static ImportedObject[][] Strips;
+
+	// animations
+	public static ImportedAnimation[][] Animations;
+
+	public static int[,] Matrix;
+
+	public static List<int> SceneColors;
+
+	public static List<ImportedTask> Tasks;
+
+	public static List<ImportedObject> MapImages;
+	public static List<ImportedObject> MapObjects;
+	public static List<ImportedChapter> Chapters;
+
+	public static List<ImportedObject> Grounds;
+	public static List<ImportedObject> Roads;
+
+	public static void ReadMapConfig() {
+		try {
+
+			if (Points != null && Tasks != null)
+				return;
+
+			string xmlData = Reg.FileReader.ReadFile(Path.Combine(Application.streamingAssetsPath,"xml/map/points.tmx"));
+			var xmlToLoad = new XmlDocument();
+			xmlToLoad.XmlResolver = null;
+			xmlToLoad.LoadXml(xmlData);
+			XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("object");
+			Points = new ImportedObject[objectIdNodes.Count];					
+			for (int i = 0; i < objectIdNodes.Count; ++i) {
+				var node = objectIdNodes[i];
+				Points[i].x = (int)float.Parse(node.Attributes[3].InnerText);
+				Points[i].y = (int)float.Parse(node.Attributes[4].InnerText);
+			}	
+
+			xmlData = Reg.FileReader.ReadFile(Path.Combine(Application.streamingAssetsPath,"xml/map/tasks.xml"));
+			xmlToLoad = new XmlDocument();
+			xmlToLoad.XmlResolver = null;
+			xmlToLoad.LoadXml(xmlData);
+			objectIdNodes = xmlToLoad.GetElementsByTagName("level");
+			Tasks = new List<ImportedTask>();	
+			for (int i = 0; i < objectIdNodes.Count; ++i) {
+				var node = objectIdNodes[i];
+				ImportedTask task = new ImportedTask();
+				task.id = node.Attributes.GetNamedItem("id")==null ? i : int.Parse(node.Attributes.GetNamedItem("id").InnerText);
+				task.type = node.Attributes.GetNamedItem("type") == null ? 0 : int.Parse(node.Attributes.GetNamedItem("type").InnerText);
+				task.back = node.Attributes.GetNamedItem("backimage")==null ? 0 : int.Parse(node.Attributes.GetNamedItem("backimage").InnerText);
+				task.comix = node.Attributes.GetNamedItem("comix")==null ? 0 : int.Parse(node.Attributes.GetNamedItem("comix").InnerText);
+				Tasks.Add(task);
+			}
+		}
+		catch (System.Exception ex) {
+			print(ex.ToString());
+		}
+	}
+
+	public static void ReadMapTmx() {
+		MapImages = new List<ImportedObject>();
+		MapObjects = new List<ImportedObject>();
+
+		Grounds = new List<ImportedObject>();
+		Roads = new List<ImportedObject>();
+		ImportedObject tileInfo = new ImportedObject();
+
+		StreamReader sr = File.OpenText(Application.streamingAssetsPath+"/xml/map/map.tmx");
+		string xmlData = sr.ReadToEnd();
+		sr.Close();
+		XmlDocument xmlToLoad = new XmlDocument();
+		xmlToLoad.XmlResolver = null;
+		xmlToLoad.LoadXml(xmlData);
+		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("map");
+
+		int tilewidth = int.Parse(objectIdNodes[0].Attributes.GetNamedItem("tilewidth").InnerText);
+		int tileheight = int.Parse(objectIdNodes[0].Attributes.GetNamedItem("tileheight").InnerText);
+
+
+		objectIdNodes = xmlToLoad.GetElementsByTagName("tileset");
+		foreach (XmlNode node in objectIdNodes) {
+			ImportedObject tileSet = new ImportedObject();
+			tileSet.type = int.Parse(node.Attributes.GetNamedItem("columns").InnerText);
+			if (tileSet.type == 1) {
+
+				var img = node.SelectNodes("image")[0];
+				var  pathSource = img.Attributes.GetNamedItem("source").InnerText.Split(new string[]{"/"}, System.StringSplitOptions.RemoveEmptyEntries);
+				tileSet.path = pathSource[pathSource.Length - 2] + "/" + pathSource[pathSource.Length - 1];
+				tileSet.path = tileSet.path.Split('.')[0];
+				tileSet.width = tilewidth;
+				tileSet.height = tileheight;
+				tileSet.id = int.Parse(node.Attributes.GetNamedItem("firstgid").InnerText);
+				tileSet.count =  int.Parse(node.Attributes.GetNamedItem("tilecount").InnerText);
+				MapImages.Add(tileSet);
+
+			} else
+			if (tileSet.type == 6) {
+				var img = node.SelectNodes("image")[0];
+				var  pathSource = img.Attributes.GetNamedItem("source").InnerText.Split(new string[]{"/"}, System.StringSplitOptions.RemoveEmptyEntries);
+				tileSet.path = pathSource[pathSource.Length - 2] + "/" + pathSource[pathSource.Length - 1];
+				tileSet.path = tileSet.path.Split('.')[0];
+				tileSet.width = tilewidth;
+				tileSet.height = tileheight;
+				tileSet.id = int.Parse(node.Attributes.GetNamedItem("firstgid").InnerText);
+				tileSet.count =  int.Parse(node.Attributes.GetNamedItem("tilecount").InnerText);
+				MapImages.Add(tileSet);
+			}
+			else
+			if (tileSet.type == 0) {
+				foreach (XmlNode child in node.ChildNodes) {
+
+					var img = child.SelectNodes("image")[0];
+					var  pathSource = img.Attributes.GetNamedItem("source").InnerText.Split(new string[]{"/"}, System.StringSplitOptions.RemoveEmptyEntries);
+					tileSet.path = pathSource[pathSource.Length - 2] + "/" + pathSource[pathSource.Length - 1];
+					tileSet.path = tileSet.path.Split('.')[0];
+					tileSet.width = int.Parse(img.Attributes.GetNamedItem("width").InnerText);
+					tileSet.height =  int.Parse(img.Attributes.GetNamedItem("height").InnerText);
+					tileSet.id = int.Parse(node.Attributes.GetNamedItem("firstgid").InnerText) + int.Parse(child.Attributes.GetNamedItem("id").InnerText);
+					tileSet.count = 1;
+					MapImages.Add(tileSet);
+				}
+			}
+		}
+		objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i < targetData.Length; i++) {					
+			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			for (int j = 0; j < lines.Length; j++) {					
+				int value;
+				if (!int.TryParse(lines[j].ToString(), out value) || value == 0)
+					continue;
+				tileInfo.x = j;
+				tileInfo.y = i;
+				tileInfo.type = value - MapImages[0].id;
+				Grounds.Add(tileInfo);
+			}
+		}
+
+		targetData = objectIdNodes[1].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i < targetData.Length; i++) {					
+			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			for (int j = 0; j < lines.Length; j++) {					
+				int value;
+				if (!int.TryParse(lines[j].ToString(), out value) || value == 0)
+					continue;
+				tileInfo.x = j;
+				tileInfo.y = i;
+				tileInfo.type = value - MapImages[1].id;
+				Roads.Add(tileInfo);
+			}
+		}
+
+		objectIdNodes = xmlToLoad.GetElementsByTagName("object");
+		foreach (XmlNode node in objectIdNodes) {			
+			tileInfo.name = GetXmlNodeAttribute(node,"name");
+			tileInfo.type = int.Parse(GetXmlNodeAttribute(node,"type"));
+			tileInfo.width = int.Parse(node.Attributes.GetNamedItem("width").InnerText);
+			tileInfo.height = int.Parse(node.Attributes.GetNamedItem("height").InnerText);
+			tileInfo.id = int.Parse(node.Attributes.GetNamedItem("gid").InnerText);
+			tileInfo.x = (int)float.Parse(node.Attributes.GetNamedItem("x").InnerText);
+			tileInfo.y = (int)float.Parse(node.Attributes.GetNamedItem("y").InnerText);
+			MapObjects.Add(tileInfo);
+
+		}
+
+	}
+
+	public static void ReadChapter() {
+		StreamReader sr = File.OpenText(Application.streamingAssetsPath+"/xml/map/chapters.xml");
+		string xmlData = sr.ReadToEnd();
+		sr.Close();
+		var xmlToLoad = new XmlDocument();
+		xmlToLoad.XmlResolver = null;
+		xmlToLoad.LoadXml(xmlData);
+		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("level");
+		Chapters = new List<ImportedChapter>();	
+		Tasks = new List<ImportedTask>();	
+
+		foreach (XmlNode node in objectIdNodes) {
+			ImportedChapter cp = new ImportedChapter();
+			ImportedTask tsk = new ImportedTask();
+			cp.id = GetXmlNodeAttrInt(node,"id");
+			cp.level = GetXmlNodeAttrInt(node,"level");
+			cp.chapter = GetXmlNodeAttrInt(node,"chapter");
+			cp.additem = GetXmlNodeAttrInt(node,"additem");
+			cp.addtask = GetXmlNodeAttrInt(node,"addtask");
+			cp.endtask = GetXmlNodeAttrInt(node,"endtask");
+			cp.dialog = GetXmlNodeAttrInt(node,"dialog");
+			if (cp.addtask != 0 && cp.endtask > cp.addtask) {
+				tsk.id = cp.addtask;
+				tsk.start = cp.id;
+				tsk.stop = cp.endtask;
+				Tasks.Add(tsk);
+			}
+			Chapters.Add(cp);
+
+		}
+
+	}
+
+	public static List<AreaData> ReadPaintData(string _file) {
+
+		List<AreaData> areas = new List<AreaData>();
+
+		string xmlData = File.ReadAllText(_file);
+		var xmlToLoad = new XmlDocument();
+		xmlToLoad.XmlResolver = null;
+		xmlToLoad.LoadXml(xmlData);
+		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("area");
+
+		foreach (XmlNode node in objectIdNodes) {
+			AreaData area = new AreaData();
+			area.id = GetXmlNodeAttrInt(node,"id");
+			area.x = GetXmlNodeAttrInt(node,"x");
+			area.y = GetXmlNodeAttrInt(node,"y");
+			area.width = GetXmlNodeAttrInt(node,"width");
+			area.height = GetXmlNodeAttrInt(node,"height");
+			
+			area.px = GetXmlNodeAttrInt(node,"px");
+			area.py = GetXmlNodeAttrInt(node,"py");
+			area.scale = float.Parse(GetXmlNodeAttribute(node,"scale"));
+			Color c;
+			ColorUtility.TryParseHtmlString("#" + GetXmlNodeAttribute(node,"color"), out c);
+			area.color = c;
+			areas.Add(area);
+		}
+		return areas;
+	}
+
+	static string GetXmlNodeAttribute(XmlNode _node, string _attr_name) {
+		return _node.Attributes.GetNamedItem(_attr_name)!=null ? _node.Attributes.GetNamedItem(_attr_name).InnerText : "0";
+	}
+
+	static int GetXmlNodeAttrInt(XmlNode _node, string _attr_name) {
+		int val;
+		int.TryParse(_node.Attributes.GetNamedItem(_attr_name)!=null ? _node.Attributes.GetNamedItem(_attr_name).InnerText : "0", out val);
+		return val;
+	}
+
+	public static void ReadUpgradesConfig() {
+		try {
+			int num_price = 3;
+
+			string xmlData = Reg.FileReader.ReadFile(Path.Combine(Application.streamingAssetsPath,"xml/buffs/buffs.xml"));
+			var xmlToLoad = new XmlDocument();
+			xmlToLoad.XmlResolver = null;
+			xmlToLoad.LoadXml(xmlData);
+			XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("buff");
+			Upgrades = new UpgradedObject[objectIdNodes.Count];	
+			for (int i = 0; i < objectIdNodes.Count; ++i) {
+				Upgrades[i].id = int.Parse(objectIdNodes[i].Attributes.GetNamedItem("id").InnerText);
+				Upgrades[i].name = objectIdNodes[i].Attributes.GetNamedItem("name").InnerText;
+				Upgrades[i].price = new int[num_price];
+				for (int j = 0; j < num_price; ++j) {
+					Upgrades[i].price[j] = int.Parse(objectIdNodes[i].Attributes.GetNamedItem("price"+(1+j)).InnerText);
+				}
+				Upgrades[i].prev = objectIdNodes[i].Attributes.GetNamedItem("prev")==null ? -1 : int.Parse(objectIdNodes[i].Attributes.GetNamedItem("prev").InnerText);
+			}	
+		}
+		catch (System.Exception ex) {
+			print(ex.ToString());
+		}
+	}
+
+	public static void ReadLevelTmx(int _num) {
+		string prefix = _num<10 ? "0" + _num.ToString() : _num.ToString();
+		StreamReader sr = File.OpenText(Application.streamingAssetsPath+"/xml/levels/mosaics/"+ prefix+".tmx");
+		string xmlData = sr.ReadToEnd();
+		sr.Close();
+		XmlDocument xmlToLoad = new XmlDocument();
+		xmlToLoad.XmlResolver = null;
+		xmlToLoad.LoadXml(xmlData);
+		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		
+		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		
+		Matrix = new int[targetData[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,targetData.Length];
+		SceneColors = new List<int>();
+		for (int i = 0; i < targetData.Length; i++) {		
+			
+			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			
+			for (int j = 0; j < lines.Length; j++) {
+				
+				int value;
+				if (int.TryParse(lines[j].ToString(), out value)) {
+					Matrix[j,i] = value-1;
+					if (Matrix[j,i] != 0 && SceneColors.IndexOf(Matrix[j,i]) == -1)
+						SceneColors.Add(Matrix[j,i]);
+				}
+			}
+		}
+	}
+
+	public static void ReadLevelMatch(int _num) {
+		string prefix = _num<10 ? "0" + _num.ToString() : _num.ToString();
+		StreamReader sr = File.OpenText(Application.streamingAssetsPath+"/xml/levels/match/"+ prefix+".tmx");
+		string xmlData = sr.ReadToEnd();
+		sr.Close();
+		XmlDocument xmlToLoad = new XmlDocument();
+		xmlToLoad.XmlResolver = null;
+		xmlToLoad.LoadXml(xmlData);
+		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		
+		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		
+		Matrix = new int[targetData[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,targetData.Length];
+		SceneColors = new List<int>();
+		for (int i = 0; i < targetData.Length; i++) {		
+			
+			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			
+			for (int j = 0; j < lines.Length; j++) {
+				
+				int value;
+				if (int.TryParse(lines[j].ToString(), out value)) {
+					Matrix[j,i] = value-1;
+				}
+			}
+		}
+	}
+
+	public static void ReadLevelMini(int _num, out int[,] _matrix) {
+		string prefix = _num<10 ? "0" + _num.ToString() : _num.ToString();
+		StreamReader sr = File.OpenText(Application.streamingAssetsPath+"/xml/levels/mini/"+ prefix+".tmx");
+		string xmlData = sr.ReadToEnd();
+		sr.Close();
+		XmlDocument xmlToLoad = new XmlDocument();
+		xmlToLoad.XmlResolver = null;
+		xmlToLoad.LoadXml(xmlData);
+		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		
+		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		
+		_matrix = new int[targetData[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,targetData.Length];
+		for (int i = 0; i < targetData.Length; i++) {		
+			
+			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			
+			for (int j = 0; j < lines.Length; j++) {
+				
+				int value;
+				if (int.TryParse(lines[j].ToString(), out value)) {
+					_matrix[j,i] = value-1;
+				}
+			}
+		}
+	}
+
+
+	public static void ReadComixConfig(int _num) {
+		try {
+
+			string xmlData = Reg.FileReader.ReadFile(Path.Combine(Application.streamingAssetsPath,"xml/comics/comics"+_num+".xml"));
+			var xmlToLoad = new XmlDocument();
+			xmlToLoad.XmlResolver = null;
+			xmlToLoad.LoadXml(xmlData);
+			XmlNodeList strips = xmlToLoad.GetElementsByTagName("strip");
+			Strips = new ImportedObject[strips.Count][];	
+			for (int level = 0; level < strips.Count; ++level) {
+				XmlNodeList nodes = strips[level].ChildNodes;
+				List<ImportedObject> res = new List<ImportedObject>();
+				for (int i = 0; i < nodes.Count; ++i) {
+					var nodetype = nodes[i].NodeType;
+					if(nodetype != XmlNodeType.Element) continue;
+					ImportedObject node;
+					node = new ImportedObject();
+					node.x = int.Parse(nodes[i].Attributes.GetNamedItem("x").InnerText);
+					node.y = int.Parse(nodes[i].Attributes.GetNamedItem("y").InnerText);
+					node.name = nodes[i].Attributes.GetNamedItem("id").InnerText;				
+					node.path = nodes[i].Attributes.GetNamedItem("path").InnerText;				
+					node.parent = nodes[i].Attributes.GetNamedItem("parent")==null ? null : nodes[i].Attributes.GetNamedItem("parent").InnerText;				
+					res.Add(node);
+				}
+				Strips[level] = res.ToArray();
+			}
+
+			XmlNodeList animations = xmlToLoad.GetElementsByTagName("animation");
+			Animations = new ImportedAnimation[animations.Count][];	
+			for (int level = 0; level < animations.Count; ++level) {
+				XmlNodeList nodes = animations[level].ChildNodes;
+				List<ImportedAnimation> res = new List<ImportedAnimation>();
+				for (int i = 0; i < nodes.Count; ++i) {
+					var nodetype = nodes[i].NodeType;
+					if(nodetype != XmlNodeType.Element) continue;
+					ImportedAnimation node;
+					node = new ImportedAnimation();
+					node.id = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("id"));
+					node.from = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("from"));
+					node.type = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("type"));
+					node.start_time = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("start_time"));
+					node.duration = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("duration"));
+					node.x = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("x"));
+					node.y = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("y"));
+					node.angle = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("angle"));
+					node.alpha = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("alpha"));
+					node.scale = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("scale"));
+					node.loop = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("loop"));
+					res.Add(node);
+				}
+				Animations[level] = res.ToArray();
+			}
+
+
+		}
+		catch (System.Exception ex) {
+			print(ex.ToString());
+		}
+	}
+
+	public static void ReadCardsConfig(int _num) {
+		try {
+			string prefix =_num<10 ? "0" + _num.ToString() : _num.ToString();
+			string xmlData = Reg.FileReader.ReadFile(Path.Combine(Application.streamingAssetsPath,"xml/levels/cards/"+prefix+".tmx"));
+			var xmlToLoad = new XmlDocument();
+			xmlToLoad.XmlResolver = null;
+			xmlToLoad.LoadXml(xmlData);
+			XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("object");
+			Cards = new ImportedObject[objectIdNodes.Count];	
+			for (int i = 0; i < objectIdNodes.Count; ++i) {
+				var node = objectIdNodes[i];
+				var gidnode = node.Attributes.GetNamedItem("gid");
+				var xnode = node.Attributes.GetNamedItem("x");
+				var ynode = node.Attributes.GetNamedItem("y");
+				var rotnode = node.Attributes.GetNamedItem("rotation");
+				if (gidnode != null) {
+					Cards[i].x = (int)float.Parse(xnode.InnerText);
+					Cards[i].y = (int)float.Parse(ynode.InnerText);
+					Cards[i].type = int.Parse(gidnode.InnerText);
+					Cards[i].angle = rotnode == null ? 0 : (int)float.Parse(rotnode.InnerText);
+				}
+			}	
+		}
+		catch (System.Exception ex) {
+			print(ex.ToString());
+		}
+	}
+
+	private static string NormalizeStringAttr(XmlNode _node) {
+		return _node == null ? null : _node.InnerText;
+	}
+
+	private static float NormalizeFloatAttr(XmlNode _node) {
+		return _node == null || float.IsNaN(float.Parse(_node.InnerText)) ? float.PositiveInfinity : float.Parse(_node.InnerText);
+	}
+
+	public static void CoinsMax() {
+		int sum = 0;
+		for (int i = 0; i < 120; ++i) {
+			sum += CoinsOnLevel(i+1);
+		}
+		print (sum);
+	}
+
+	public static int CoinsOnLevel(int _num_level) {
+		int spaces = 5;
+		int offset = spaces/2;
+		int coins = 0;
+		int c = 0;
+		ReadLevelTmx(_num_level);
+		int rowmax = Matrix.GetUpperBound(0) + 1;
+		int colmax = Matrix.GetUpperBound(1) + 1;
+		int[] space = new int[rowmax*colmax];
+		for (int j = 0; j < space.Length; ++j) {
+			int b = 0;
+			if (j == offset) {
+				offset = j + spaces;
+				b = 1;
+			}
+			space[j] = b;
+		}
+		foreach (int col in Matrix) {
+			if (col > 0) {
+				
+				if (space[c++] == 1)
+					coins += ScreenMosaics.CoinsInc;
+			}
+		}
+		return coins;
+	}
+
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class ButtonMapPoint : SpriteButton {
+	TextMesh num;
+
+	public ButtonMapPoint () {
+	
+	}
+
+	protected override void Awake () {
+		base.Awake();
+
+		num = GetComponentInChildren<TextMesh>();
+		ScaleMax = 1.2f;
+		index_over = index_down = 0;
+		frames_in_pack = 1;
+		num_pack = 0;
+	}
+
+	public int Num {
+		get {
+			return int.Parse(num.text);
+		}
+		set {
+			num.text = value.ToString();
+		}
+	}
+
+	public void OpenLevel () {
+		transform.parent.SendMessage("OpenLevelNum", Num);
+	}
+
+	public void SetStars (int _stars) {
+		NumPack = _stars;
+	}
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using UnityEngine;
+ 
+public class BuffRocket : MonoBehaviour {
+	private ParticleSystem ps;
+	private ParticleSystem ps_burst;
+
+	private ParticleSystem.Particle[] m_Particles;
+
+	public Vector3 target;
+	private int numParticlesAlive;
+	public float speed = 1f;
+
+	private List<RocketTrail> RT;
+
+	public static BuffRocket Self;
+
+	private void Awake() {
+		Self = this;
+		ps = GetComponent<ParticleSystem>();
+		ps_burst = ps.GetComponentsInChildren<ParticleSystem>()[2];
+
+		target = Vector3.zero;
+	}
+	public void StartEx() {
+		ps.Emit(1);
+		ps_burst.Emit(0);
+
+		if (RT==null) {
+			RT = new List<RocketTrail>();
+			RT.Add(GetComponentInChildren<RocketTrail>(true));
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class DigitAttn : MonoBehaviour
+{
+    public SpriteRenderer Sprite;
+    private Transform Tform;
+
+    void Start()
+    {
+        Sprite = GetComponentInChildren<SpriteRenderer>();
+        Tform = transform.parent;
+    }
+
+    public void Show(bool _show)
+    {
+        if (_show)
+        {
+            Tween.value(Sprite.color.a, 1, 0.15f, LeanTweenType.linear, delegate(float alpha){ Tween.SetAlphaSprite(Sprite, alpha); });
+            Tween.rotate(Sprite.gameObject, Vector3.forward, 360, 30, 0, LeanTweenType.linear, LeanTweenType.punch);
+        }
+        else
+        {
+            Tween.value(Sprite.color.a, 0, 0.15f, LeanTweenType.linear, delegate (float alpha) { Tween.SetAlphaSprite(Sprite, alpha); }, delegate() { Tween.cancel(Sprite.gameObject); });
+        }
+    }
+
+    public void Disable()
+    {
+        transform.parent = Tform;
+        gameObject.SetActive(false);
+    }
+}

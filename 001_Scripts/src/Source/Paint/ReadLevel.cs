@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public struct TileSet {
+	public int tile, back;
+	public TileSet(int t, int b) {
+		tile = t;
+		back = b;
+	}
+}

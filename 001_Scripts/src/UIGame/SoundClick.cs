@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class SoundClick : MonoBehaviour, IPointerDownHandler
+{
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        Reg.PlayButtonClick();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AlphaBase : MonoBehaviour
+{
+    public float alpha = 1f;
+}
