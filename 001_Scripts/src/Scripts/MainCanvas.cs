@@ -46,9 +46,9 @@ namespace Evberio.Painting
             Sprite = GetComponentInChildren<SpriteRenderer>();
             if (Static)
             {
-                string pathColors = Path.Combine(Application.streamingAssetsPath, Folder + (num + 1) + "_1.png");
+                string pathStatic = Path.Combine(Application.streamingAssetsPath, Folder + (num + 1) + "_1.png");
 
-                DataColors = File.Exists(pathColors) ? File.ReadAllBytes(pathColors) : new byte[0];
+                DataColors = File.Exists(pathStatic) ? File.ReadAllBytes(pathStatic) : new byte[0];
 
 
                 TexColors = new Texture2D(0, 0);

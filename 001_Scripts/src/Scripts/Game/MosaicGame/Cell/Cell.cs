@@ -121,7 +121,7 @@ public class Cell : MonoBehaviour
         PrintSprite(ColorId == 0 ? CellO : ColorId);
     }
 
-    public void SetSpriteByColorId(int _color_id, bool _empty)
+    public void SetSpriteByColorId(int _color_id, bool _empty = false)
     {
         if (opened)
             PrintSprite(ColorId);

@@ -1,0 +1,4 @@
+// pause window with the settings (prefab "WindowPause")
+public class WPause : WBase
+{
+}
