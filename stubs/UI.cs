@@ -165,7 +165,7 @@ namespace UnityEngine.EventSystems {
         public GameObject gameObject { get; set; }
     }
 
-    public class EventSystem : Behaviour {
+    public class EventSystem : MonoBehaviour {
         static readonly List<EventSystem> systems = new List<EventSystem>();
         static GameObject hover, pressed;
         internal static GameObject selected;

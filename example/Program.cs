@@ -1,0 +1,20 @@
+// The start: `dotnet run --project example -- <SceneName>` loads that scene as Unity's player would, then reads the
+// host's commands from standard input, one a line, until `quit` or the end of input.
+using System;
+
+namespace Example {
+    static class Program {
+        static int Main(string[] _args) {
+            if (_args.Length < 1) {
+                Console.Error.WriteLine("usage: dotnet run --project example -- <SceneName>");
+                return 2;
+            }
+            Host.Start(_args[0]);
+            string line;
+            while ((line = Console.ReadLine()) != null) {
+                if (!Host.Run(line)) break;
+            }
+            return 0;
+        }
+    }
+}

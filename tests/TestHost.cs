@@ -1,0 +1,40 @@
+// Starts a scene for a test as the program does, with its own save folder and, when asked, its own data folder.
+using System;
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests {
+    public static class TestHost {
+        public static string Shipped { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+
+        static string TempDir() {
+            string d = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(d);
+            return d;
+        }
+
+        /// <summary>A copy of the shipped data folder, to add a test's own files to.</summary>
+        public static string CopyData() {
+            string d = TempDir();
+            foreach (string f in Directory.GetFiles(Shipped, "*", SearchOption.AllDirectories)) {
+                string to = Path.Combine(d, Path.GetRelativePath(Shipped, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            return d;
+        }
+
+        /// <summary>Starts the scene with a new save folder, as a first run; the game's statics as at a start.</summary>
+        public static void Start(string _scene, string _data = null, string _saves = null) {
+            Environment.SetEnvironmentVariable("STREAMING_ASSETS_PATH", _data ?? Shipped);
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _saves ?? TempDir());
+            Reg.PreCache = false;
+            Loc.StringId = null;
+            Host.Start(_scene);
+        }
+    }
+}
