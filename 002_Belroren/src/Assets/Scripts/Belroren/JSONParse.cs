@@ -250,8 +250,7 @@ namespace JSONParse
 				else // if it's a json array
 					foreach (var ja2 in ja.inside)
 					{
-						var fd = new XMLTag(ja.name);
-						fd.insideTags.Add (ja2.toXMLTag());
+						var fd = ja2.toXMLTag();
 						x.insideTags.Add(fd);
 					}
 			}
