@@ -20,6 +20,7 @@ namespace UnityEngine {
         public static void LogFormat(string _format, params object[] _args) { Console.WriteLine(_format, _args); }
         public static void LogWarning(object _message) { Console.WriteLine(_message); }
         public static void LogError(object _message) { Console.WriteLine(_message); }
+        public static void LogException(Exception _e) { Console.WriteLine(_e.GetType().Name + ": " + _e.Message + "\n" + _e.StackTrace); }
     }
 
     public static class Application {

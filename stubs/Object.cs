@@ -330,6 +330,7 @@ namespace UnityEngine {
                 for (int i = 0; i < arr.Length; i++) n.SetValue(CopyValue(arr.GetValue(i), _map), i);
                 return n;
             }
+            if (_v is Events.UnityEventBase ev) return ev.Copy(x => x is Object xo && _map.TryGetValue(xo, out Object m) ? m : x);
             Type t = _v.GetType();
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {
                 IList n = (IList)Activator.CreateInstance(t);

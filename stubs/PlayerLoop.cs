@@ -38,7 +38,10 @@ namespace UnityEngine {
             while (stack.Count > 0) {
                 if (stopped || owner == null || !owner.gameObject.activeInHierarchy) { finished = true; return; }
                 IEnumerator top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); finished = true; return; }
+                if (!more) { stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
@@ -105,8 +108,9 @@ namespace UnityEngine {
         }
 
         static object Invoke(MethodInfo _m, object _target, object[] _args) {
+            // as Unity: an exception in a script is logged and the player goes on
             try { return _m.Invoke(_target, _args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); return null; }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
 
         internal static bool CallByName(Component _c, string _name, object _value, bool _hasValue) {
@@ -223,8 +227,9 @@ namespace UnityEngine {
         internal static void DestroyNow(Object _obj) {
             if (_obj.destroyed) return;
             if (_obj is GameObject go) {
-                foreach (Transform t in go.transform.children.ToArray()) DestroyNow(t.gameObject);
+                // as Unity: the object's components get OnDestroy before its children's
                 foreach (Component c in go.components.ToArray()) DestroyComponent(c);
+                foreach (Transform t in go.transform.children.ToArray()) DestroyNow(t.gameObject);
                 go.destroyed = true;
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 go.MoveToScene(null);

@@ -43,16 +43,32 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Events {
-    public class UnityEvent {
-        readonly List<Action> listeners = new List<Action>();
-        public void AddListener(Action _call) { listeners.Add(_call); }
+    public class UnityEventBase {
+        internal readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
+        // Instantiate's copy: a listener on an object of the copied hierarchy (a method of it, or a lambda that
+        // captured it) calls the copy, as Unity's persistent calls do
+        internal UnityEventBase Copy(Func<object, object> _map) {
+            UnityEventBase e = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (Delegate d in listeners)
+                e.listeners.Add(d.Target == null ? d : Delegate.CreateDelegate(d.GetType(), Target(d.Target, _map), d.Method));
+            return e;
+        }
+        static object Target(object _t, Func<object, object> _map) {
+            Type t = _t.GetType();
+            if (_t is Object || !t.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return _map(_t);
+            object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                f.SetValue(c, _map(f.GetValue(_t)));
+            return c;
+        }
+    }
+    public class UnityEvent : UnityEventBase {
+        public void AddListener(Action _call) { listeners.Add(_call); }
         public void Invoke() { foreach (Action a in listeners.ToArray()) a(); }
     }
-    public class UnityEvent<T> {
-        readonly List<Action<T>> listeners = new List<Action<T>>();
+    public class UnityEvent<T> : UnityEventBase {
         public void AddListener(Action<T> _call) { listeners.Add(_call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T _value) { foreach (Action<T> a in listeners.ToArray()) a(_value); }
     }
 }
@@ -109,7 +125,7 @@ namespace UnityEngine.UI {
         public void OnPointerClick(PointerEventData _data) { if (Usable()) onClick.Invoke(); }
     }
 
-    public class Slider : Selectable {
+    public class Slider : Selectable, IPointerDownHandler {
         public class SliderEvent : UnityEvent<float> { }
         float v;
         public float minValue { get; set; }
@@ -119,13 +135,21 @@ namespace UnityEngine.UI {
             get { return v; }
             set { float n = Mathf.Clamp(value, minValue, maxValue); if (n == v) return; v = n; onValueChanged.Invoke(v); }
         }
+        // a press sets the value at the pointer, from the left of the slider's rect to its right
+        public void OnPointerDown(PointerEventData _data) {
+            RectTransform rt = transform as RectTransform;
+            if (!Usable() || rt == null) return;
+            float x = rt.InverseTransformPoint(Input.WorldMouse()).x;
+            value = Mathf.Lerp(minValue, maxValue, (x - rt.rect.xMin) / rt.rect.width);
+        }
     }
 
-    public class Toggle : Selectable {
+    public class Toggle : Selectable, IPointerClickHandler {
         public class ToggleEvent : UnityEvent<bool> { }
         bool on;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(on); } }
+        public void OnPointerClick(PointerEventData _data) { if (Usable()) isOn = !isOn; }
     }
 
     public class InputField : Selectable {
@@ -213,7 +237,11 @@ namespace UnityEngine.EventSystems {
         static void Each<T>(GameObject _go, Action<T> _call) where T : class {
             GameObject target = HandlerObject<T>(_go);
             if (target == null) return;
-            foreach (Component c in target.GetComponents<Component>()) if (c is T h && (!(c is Behaviour b) || b.enabled)) _call(h);
+            foreach (Component c in target.GetComponents<Component>()) {
+                if (!(c is T h) || (c is Behaviour b && !b.enabled)) continue;
+                try { _call(h); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         internal static void DispatchPointer(bool _down, bool _up) {

@@ -1,5 +1,6 @@
 // Starts a scene for a test as the program does, with its own save folder and, when asked, its own data folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Example;
 using UnityEngine;
@@ -34,6 +35,12 @@ namespace Tests {
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _saves ?? TempDir());
             Reg.PreCache = false;
             Loc.StringId = null;
+            // the player's data as at a new start (SaveData's constructor clears Reg's levels, times, help, areas)
+            new SaveData();
+            Reg.PlayerData = null; Reg.PlayerName = "Cheater"; Reg.PlayerNum = 0; Reg.ScenePrev = null;
+            Reg.IsFree = false; Reg.MasterCheat = Reg.MasterEdit = false;
+            Reg.Coins = Vector2.zero; Reg.Upgrades = new int[30]; Reg.Trophies = new int[12];
+            Reg.Items = new List<int>(); Reg.CachedIcons = Reg.CachedMap = Reg.CachedDecorIcons = null;
             Host.Start(_scene);
         }
     }

@@ -425,7 +425,7 @@ public class SaveData { // Данные сохранения
         Reg.LevelCurrent = Reg.LevelMax = LevelMax = 1;
         LevelTime = Reg.Times = new int[Reg.LevelsTotal];
         Help = Reg.Help = new List<int>();
-        FilledAreas = new ListInt[Reg.LevelsTotal];
+        FilledAreas = System.Array.ConvertAll(new ListInt[Reg.LevelsTotal], a => new ListInt { List = new List<int>() });
         PaintManager.FilledAreas = new List<ListInt>(FilledAreas);
     }
 
