@@ -1,8 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
 // summary window at the end of a level (prefab "WindowSummary")
 public class WSummary : WBase
 {
+    [SerializeField]
+    private Image[] StarImages; // the stars that can be won, in order
+    [SerializeField]
+    private Text CoinsText, TimeText;
+
+    [HideInInspector]
+    public int Stars, Coins; // the result the screen hands over
+
+    protected override void Start()
+    {
+        for(int i = 0; i < StarImages.Length; i++)
+        {
+            StarImages[i].enabled = i < Stars;
+        }
+        CoinsText.text = Coins.ToString();
+        TimeText.text = GameTimer.GetTimeString(true);
+
+        base.Start();
+    }
+
     // painter: _scroll - the office scrolls to the next page after the level
     public void Init(bool _scroll)
     {
+    }
+
+    // button method: leave the level
+    public void Exit()
+    {
+        ParentScene.SendMessage("Close");
     }
 }

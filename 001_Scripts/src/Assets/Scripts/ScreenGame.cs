@@ -14,12 +14,21 @@ public class ScreenGame : ScreenBase
 
 	protected Camera CameraUI;											//	Camera of the interface
 
+	protected override void Start ()
+	{
+		Self = this;
+		CameraUI = Reg.CameraUI;
+
+		base.Start ();
+	}
+
 	public virtual void Restart ()
 	{
 	}
 
 	public virtual void OpenIngame ()
 	{
+		Instantiate(Resources.Load<WIngame>("WindowIngame")).ParentScene = this;
 	}
 
 	public virtual void SetTiles ()
@@ -28,9 +37,16 @@ public class ScreenGame : ScreenBase
 
 	public void Message (float _x, float _y, string _text, bool _icon, FlyingMessage.Size _size)
 	{
+		FlyingMessage m = FMessages.Count > 0 ? FMessages.Dequeue () : Instantiate (MessageFlying, MessageFlying.transform.parent);
+		m.gameObject.SetActive (true);		//	a message back in the queue is hidden: its parts are found when it's shown
+		if (_size == FlyingMessage.Size.Big)
+			m.LaunchBig (_x, _y, _text, _icon, () => FMessages.Enqueue (m));
+		else
+			m.Launch (_x, _y, _text, _icon, () => FMessages.Enqueue (m));
 	}
 
 	public void SetUIColliders (bool _active)
 	{
+		SetColliders (_active);
 	}
 }

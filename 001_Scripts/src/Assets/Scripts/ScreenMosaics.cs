@@ -995,9 +995,10 @@ public class ScreenMosaics : ScreenGame
 		}
 	}
 
-	private void FlyTokenTrail(Vector2 _src, Vector2 _dest, int _sprite_id, System.Action _action){
+	private void FlyTokenTrail(Vector2 _src, GameObject _dest, int _sprite_id, System.Action _action){
 		if (FTTArray == null || FTTArray.Count == 0)
 			FTTArray.Enqueue (Instantiate (TokenTrail, TokenTrail.transform.parent));
+		FTTArray.Dequeue ().Go (_src, _dest, _sprite_id, _action);
 	}
 
 	private void AddToken(Vector2 _pos, int _type){
@@ -1010,11 +1011,11 @@ public class ScreenMosaics : ScreenGame
 			() => {}
 		};
 		if (_type < 4)
-			FlyTokenTrail (_pos, Buffs [_type].transform.position, _type, actions [_type]);
+			FlyTokenTrail (_pos, Buffs [_type].gameObject, _type, actions [_type]);
 		else if (_type == 4)
-			FlyTokenTrail (_pos, coinsLabel.transform.position, 4, actions [_type]);
+			FlyTokenTrail (_pos, coinsLabel.gameObject, 4, actions [_type]);
 		else
-			FlyTokenTrail (_pos, coinsLabel.transform.position, 4, actions [_type]);
+			FlyTokenTrail (_pos, coinsLabel.gameObject, 4, actions [_type]);
 	}
 
 	private void AddCoins(){
@@ -1393,10 +1394,11 @@ public class ScreenMosaics : ScreenGame
 		int _stars = CalcStars (_is_cheat);
 		WSummary w = Instantiate(Resources.Load<WSummary>("WindowSummary"));
 		w.ParentScene = this;
+		w.Stars = _stars;
 
 		if (!Reg.IsFree) {
 			Achievement.SetLevelData (Reg.LevelCurrent-1, _stars, CounterHints, CounterSkip, 0, 0, 0);
-			Reg.Coins.x += _is_cheat ? Config.CoinsOnLevel (Reg.LevelCurrent) : _stars > 0 ? CounterCoins : 0;
+			Reg.Coins.x += w.Coins = _is_cheat ? Config.CoinsOnLevel (Reg.LevelCurrent) : _stars > 0 ? CounterCoins : 0;
 
 			CalcResult(_stars);
 		}

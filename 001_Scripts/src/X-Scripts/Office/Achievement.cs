@@ -5,14 +5,21 @@ public class Achievement : MonoBehaviour {
 
   public struct LevelData {
     public int stars;
+    public int hints;
+    public int skip;
   }
 
+  // a level's record in Reg.LevelData: stars + 10 * hints + 100 * skip; a worse result keeps the best one
   // _extra1.._extra3 - given as 0 by every caller so far
   public static void SetLevelData(int _level, int _stars, int _hints, int _skip, int _extra1, int _extra2, int _extra3) {
+    if (_stars >= GetLevelData(_level).stars) {
+      Reg.LevelData[_level] = _stars + _hints * 10 + _skip * 100;
+    }
   }
 
   public static LevelData GetLevelData(int _level) {
-    return new LevelData();
+    int data = Reg.LevelData[_level];
+    return new LevelData { stars = data % 10, hints = data / 10 % 10, skip = data / 100 };
   }
 
   public static void GetGlobalData() {

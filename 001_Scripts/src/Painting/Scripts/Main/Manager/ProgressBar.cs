@@ -8,10 +8,23 @@ namespace Evberio.Painting {
     /// </summary>
     public class ProgressBar : MonoBehaviour {
         public Text displayText;
+        [SerializeField]
+        private Image Bar;                      // filled up to the value
 
-        public float CurrentValue { get; set; }
+        private float Value;
+
+        // 0..1: the bar filled and the text in percents
+        public float CurrentValue {
+            get { return Value; }
+            set {
+                Value = Mathf.Clamp01(value);
+                Bar.fillAmount = Value;
+                displayText.text = Mathf.RoundToInt(Value * 100f) + "%";
+            }
+        }
 
         public void SetColor(Color _color) {
+            Bar.color = _color;
         }
     }
 }

@@ -97,7 +97,7 @@ public class FlyingTokenTrail : MonoBehaviour {
         OnFinish = null;
         Tween.scale(sprite.gameObject, Vector3.zero, 0.25f, 0f, LeanTweenType.linear, LeanTweenType.once, null, () => {
             gameObject.SetActive(false);
-                PaintManager.Self.Tokens.Enqueue(this);
+                (PaintManager.Self != null ? PaintManager.Self.Tokens : ScreenMosaics.FTTArray).Enqueue(this);
         });
     }
 
