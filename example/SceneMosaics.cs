@@ -1,7 +1,8 @@
 // The colour mosaic game (ScreenMosaics): the roots that ScreenMosaics finds by name or that must start before it (the
 // colour buttons, the scales, the bonus buttons, the mouse switcher, the menu button, the frame's sixteen parts, the
 // popup), then the screen with the grid's field (cell and digit templates), the markers, the bottles, the question's
-// glow, the lamp, the token trail, the flying message and the coins label; the summary and in-game windows.
+// glow, the lamp, the dog, the rocket and its trail, the mini-game, the token trail, the flying message and the coins
+// label; the summary and in-game windows.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -22,6 +23,10 @@ namespace Example {
             }
             Resources.RegisterAll("cells_1", cells);
 
+            // the bonus buttons' charge bar: 78 pixels high, cropped as the bonus charges
+            Sprite bar = Sprite.Create(new Texture2D(60, 78) { name = "buff_progressbar" }, new Rect(0, 0, 60, 78), new Vector2(0.5f, 0));
+            Resources.Register("buff_progressbar", bar);
+
             Resources.RegisterPrefab("MateCoin", go => go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("mate_coin"));
 
             Resources.RegisterPrefab("WindowSummary", go => {
@@ -36,6 +41,9 @@ namespace Example {
                 Set(w, "StarImages", stars);
                 Set(w, "CoinsText", UIText("Coins", box, 0, 0));
                 Set(w, "TimeText", UIText("Time", box, 0, -60));
+                GameObject next = UIButton("ButtonNext", box, 0, -90, w.Next).gameObject;
+                next.SetActive(false); // the painter's summary shows it (Init)
+                Set(w, "ButtonNext", next);
                 UIButton("ButtonExit", box, 0, -170, w.Exit);
             });
             Resources.RegisterPrefab("WindowIngame", go => {
@@ -157,6 +165,40 @@ namespace Example {
             GameObject attn = Obj("DigitAttn", screen.transform);
             attn.AddComponent<DigitAttn>().Sprite = SpriteObj("Glow", attn.transform, 0, 0, "digit_glow").GetComponent<SpriteRenderer>();
             SpriteObj("BuffLight", screen.transform, 0, 0, "buff_light").AddComponent<BuffLight>();
+
+            // the bonuses: the dog and the rocket's trail (each copied for each cell), the rocket with its smoke and burst
+            GameObject dog = SpriteObj("Dog", screen.transform, -8, 0, "dog");
+            dog.AddComponent<Animator>();
+            dog.AddComponent<BuffDog>();
+            dog.SetActive(false);
+            GameObject rocket = Obj("Rocket", screen.transform, 0, 3, typeof(ParticleSystem), typeof(BuffRocket));
+            Obj("Smoke", rocket.transform, 0, 0, typeof(ParticleSystem));
+            Obj("Burst", rocket.transform, 0, 0, typeof(ParticleSystem));
+            GameObject rt = Obj("RocketTrail", rocket.transform, 0, 0, typeof(ParticleSystem), typeof(RocketTrail));
+            SpriteObj("Sprite", rt.transform, 0, 0, "rocket");
+            rt.SetActive(false);
+            rocket.SetActive(false);
+
+            // the mini-game: its labels, the cell and nest templates (colliders within a cell: a block meets its nest
+            // cells alone), the root with the nest and the blocks, the skip button
+            Mini1010 mini = Obj("Mini1010", screen.transform, 0, 0, typeof(Mini1010)).GetComponent<Mini1010>();
+            TextObj("Title", mini.transform, 0, 3);
+            GameObject mcell = Clickable(SpriteObj("Cell", mini.transform, 0, 0, "cells_1_0"), 0.3f);
+            Set(mcell.AddComponent<Mini1010Cell>(), "sprite", mcell.GetComponent<SpriteRenderer>());
+            Set(mini, "originalCell", mcell.GetComponent<Mini1010Cell>());
+            GameObject nestCell = Clickable(SpriteObj("NestCell", mini.transform, 0, 0, "cells_1_0"), 0.3f);
+            nestCell.AddComponent<Mini1010Nest>();
+            nestCell.SetActive(false);
+            Set(mini, "nestCell", nestCell);
+            GameObject root = Obj("Root", mini.transform, 0, 0.2f);
+            Set(mini, "root", root);
+            Set(mini, "nest", Obj("Nest", root.transform));
+            SpriteButton skip = Clickable(SpriteObj("ButtonSkip", mini.transform, 0, -2.6f, "button_skip"), 0.6f).AddComponent<SpriteButton>();
+            TextObj("Text", skip.transform, 0, 0);
+            skip.sprites = new Sprite[0];
+            skip.onUp = "Skip";
+            skip.parent = mini.gameObject;
+            mini.gameObject.SetActive(false);
 
             GameObject trail = Obj("TokenTrail", screen.transform, 0, 0, typeof(FlyingTokenTrail));
             FlyingTokenTrail ftt = trail.GetComponent<FlyingTokenTrail>();

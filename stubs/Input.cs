@@ -154,6 +154,8 @@ namespace UnityEngine {
         public int OverlapCollider(ContactFilter2D _filter, Collider2D[] _results) {
             List<Collider2D> list = new List<Collider2D>();
             OverlapCollider(_filter, list);
+            // an array of a subclass (BoxCollider2D[]) gets only the colliders it can hold (Unity would store the rest unchecked)
+            list.RemoveAll(c => !_results.GetType().GetElementType().IsInstanceOfType(c));
             int n = Math.Min(list.Count, _results.Length);
             list.CopyTo(0, _results, 0, n);
             return n;

@@ -337,6 +337,11 @@ namespace UnityEngine {
                 foreach (object e in (IList)_v) n.Add(CopyValue(e, _map));
                 return n;
             }
+            if (t.IsClass && t.IsSerializable && t.Assembly != typeof(object).Assembly) { // a [Serializable] class: copied too
+                object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(c, CopyValue(f.GetValue(_v), _map));
+                return c;
+            }
             return _v;
         }
     }

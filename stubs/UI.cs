@@ -175,6 +175,17 @@ namespace UnityEngine.EventSystems {
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData _data); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData _data); }
 
+    // the scene's calls on pointer events: each entry's callback gets the events of its type
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1 }
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+        public List<Entry> triggers = new List<Entry>();
+        void Execute(EventTriggerType _id, BaseEventData _data) { foreach (Entry e in triggers) if (e.eventID == _id) e.callback.Invoke(_data); }
+        public virtual void OnPointerEnter(PointerEventData _data) { Execute(EventTriggerType.PointerEnter, _data); }
+        public virtual void OnPointerExit(PointerEventData _data) { Execute(EventTriggerType.PointerExit, _data); }
+    }
+
     public class BaseEventData {
         public BaseEventData(EventSystem _system) { }
     }

@@ -83,8 +83,10 @@ namespace Tests {
             Paint(3);
             Color32 green = new Color32(128, 255, 0, 255);
             Assert.Equal(green, (Color32)A(3).color);
-            SceneManager.UnloadSceneAsync("ScreenPainter");     // leaving the level, as ScreenBase.CloseScene does
-            Host.Frame();
+            Host.Press("button_menu");
+            Host.Wait(0.5f);
+            Host.Press("ButtonExit");           // leaving the level: the office comes
+            Host.Wait(0.5f);
 
             Start(false, null, saves);
             Assert.Equal(green, (Color32)A(3).color);

@@ -31,6 +31,7 @@ namespace Tests {
 
         /// <summary>Starts the scene with a new save folder, as a first run; the game's statics as at a start.</summary>
         public static void Start(string _scene, string _data = null, string _saves = null) {
+            PlayerLoop.Reset(); // what the last test left ends before the folders change
             Environment.SetEnvironmentVariable("STREAMING_ASSETS_PATH", _data ?? Shipped);
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _saves ?? TempDir());
             Reg.PreCache = false;

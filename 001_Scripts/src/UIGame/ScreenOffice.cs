@@ -42,6 +42,7 @@ public class ScreenOffice : ScreenBase
     // button methods
     public void OpenLevel()
     {
+        ColliderGroup = null; // the frames placed since the start are disabled too while the level is on
         ForwardToScene("ScreenPainter");
     }
     public void OpenLevelNumbers()
@@ -59,6 +60,11 @@ public class ScreenOffice : ScreenBase
     public void AfterLevel()
     {
         Activate(false);
+        if(IsFree)
+        {
+            StartCoroutine(InSceneFree.Self.AfterLevel(WSummary.Scroll));
+            WSummary.Scroll = false;
+        }
     }
 
     // reposition "GO BACK" button

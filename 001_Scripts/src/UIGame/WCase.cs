@@ -38,7 +38,7 @@ public class WCase : WBase
     // (called at mouse enter) button action: show item description
     public void ShowDesc(int _id)
     {
-        Desc.GetComponentInChildren<Text>().text = Loc.GetString("ITEM_" + _id);
+        Desc.GetComponentInChildren<Text>(true).text = Loc.GetString("ITEM_" + _id);
         Desc.SetActive(true);
         OnUpdate += DragDesc;
     }

@@ -8,9 +8,12 @@ public class WSummary : WBase
     private Image[] StarImages; // the stars that can be won, in order
     [SerializeField]
     private Text CoinsText, TimeText;
+    [SerializeField]
+    private GameObject ButtonNext; // painter only: on to the next level
 
     [HideInInspector]
     public int Stars, Coins; // the result the screen hands over
+    public static bool Scroll; // painter: Init's flag, for the office when it comes back
 
     protected override void Start()
     {
@@ -27,6 +30,16 @@ public class WSummary : WBase
     // painter: _scroll - the office scrolls to the next page after the level
     public void Init(bool _scroll)
     {
+        Scroll = _scroll;
+        ButtonNext.SetActive(true);
+    }
+
+    // button method (painter): on to the next level
+    public void Next()
+    {
+        Scroll = false;
+        ParentScene.SendMessage("NextLevel");
+        Close();
     }
 
     // button method: leave the level

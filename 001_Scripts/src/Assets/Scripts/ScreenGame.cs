@@ -31,6 +31,17 @@ public class ScreenGame : ScreenBase
 		Instantiate(Resources.Load<WIngame>("WindowIngame")).ParentScene = this;
 	}
 
+	//	button method (summary, in-game window): the level closes, the office that opened it comes back
+	public void Close ()
+	{
+		if (ScreenOffice.Self != null) {
+			CloseScene ();
+			ScreenOffice.Self.AfterLevel ();
+		} else {
+			BackToScene ("ScreenOffice");
+		}
+	}
+
 	public virtual void SetTiles ()
 	{
 	}

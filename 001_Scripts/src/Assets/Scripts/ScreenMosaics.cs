@@ -1232,7 +1232,7 @@ public class ScreenMosaics : ScreenGame
 	}
 
 	public void ShowPopup(string _text){
-		Popup.GetComponentInChildren<TextMesh> ().text = _text;
+		Popup.GetComponentInChildren<TextMesh> (true).text = _text;
 		Popup.SetActive (true);
 		LeanTween.cancel (Popup);
 		LeanTween.moveLocalY (Popup, 3.3f, 0.4f).setEaseOutBack ();

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 
 public class InSceneFree : MonoBehaviour {
   [SerializeField] ScreenBase SceneParent;
@@ -242,6 +243,22 @@ public class InSceneFree : MonoBehaviour {
 
     ArrowLeft.SetActive(CurrentPage == 0 ? false : true);
     ArrowRight.SetActive(CurrentPage == NumPages - 1 ? false : true);
+  }
+
+  // the office back after a level: its placed pages anew (previews, ticks, locks) and the level's page, or the next one;
+  // once the level's scene is gone (a free painting is written then)
+  public IEnumerator AfterLevel(bool _scroll) {
+    while (SceneManager.sceneCount > 1) {
+      yield return null;
+    }
+    for (LockedPage = 0; LockedPage < NumPages && PointsOnPage(LockedPage, PicsOnPage).x >= PicsOnPage; LockedPage++) { }
+    for (int i = 0; i < NumPages; i++) {
+      if (Pages[i] != null) {
+        Pages[i].ForEach(b => Destroy(b.gameObject));
+        PlacePage(i, false);
+      }
+    }
+    OpenPage((Reg.LevelCurrent + (_scroll ? 1 : 0)) / PicsOnPage);
   }
 
   public void OpenPage(int _num) {
