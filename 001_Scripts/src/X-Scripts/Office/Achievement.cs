@@ -22,61 +22,80 @@ public class Achievement : MonoBehaviour {
     return new LevelData { stars = data % 10, hints = data / 10 % 10, skip = data / 100 };
   }
 
+  // totals of the level records, counted by GetGlobalData for the trophies
+  static int LevelsWithoutHint, SkipLevels, PerfectLevels, Stars;
+  const int CoinsGoal = 20000, StarsGoal = 150;
+
   public static void GetGlobalData() {
+    LevelsWithoutHint = SkipLevels = PerfectLevels = Stars = 0;
+    for (int i = 0; i < Reg.LevelData.Length; i++) {
+      LevelData data = GetLevelData(i);
+      if (data.stars > 0 && data.hints == 0) LevelsWithoutHint++;
+      if (data.skip > 0) SkipLevels++;
+      if (data.stars == 3) PerfectLevels++;
+      Stars += data.stars;
+    }
   }
 
   // trophies
   public static bool IsLevelsWithoutHint(int _count) {
-    return false;
+    return LevelsWithoutHint >= _count;
   }
 
   public static bool IsSkipLevels(int _count) {
-    return false;
+    return SkipLevels >= _count;
   }
 
   public static bool IsPerfectLevels(int _count) {
-    return false;
+    return PerfectLevels >= _count;
   }
 
   public static bool IsCoins() {
-    return false;
+    return Reg.Coins.x >= CoinsGoal;
   }
 
   public static bool IsStars() {
-    return false;
+    return Stars >= StarsGoal;
   }
 
+  // the four bonuses at their last level
   public static bool IsUpBuffs() {
-    return false;
+    return InSceneShop.Self.GetUpBuffsCount() == 4 * 2;
   }
 
+  // every item of decor bought
   public static bool IsUpDecor() {
-    return false;
+    return InSceneShop.Self.GetUpDecorsCount() == Config.Upgrades.Length - 4;
   }
 
   // trophies' progress
   public static string GetHintsString(int _count) {
-    return string.Empty;
+    return Progress(LevelsWithoutHint, _count);
   }
 
   public static string GetSkipString(int _count) {
-    return string.Empty;
+    return Progress(SkipLevels, _count);
   }
 
   public static string GetPerfectString(int _count) {
-    return string.Empty;
+    return Progress(PerfectLevels, _count);
   }
 
   public static string GetCoinsString() {
-    return string.Empty;
+    return Progress((int)Reg.Coins.x, CoinsGoal);
   }
 
   public static string GetStarsString() {
-    return string.Empty;
+    return Progress(Stars, StarsGoal);
   }
 
-  // trophy's description with its numbers
+  // "done/needed", done no more than needed
+  static string Progress(int _done, int _count) {
+    return Mathf.Min(_done, _count) + "/" + _count;
+  }
+
+  // trophy's description with its numbers: {COINS} and {STARS} are the goals
   public static string ConvertDescription(string _description) {
-    return string.Empty;
+    return _description.Replace("{COINS}", CoinsGoal.ToString()).Replace("{STARS}", StarsGoal.ToString());
   }
 }

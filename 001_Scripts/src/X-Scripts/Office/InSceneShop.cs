@@ -339,7 +339,7 @@ public class InSceneShop : MonoBehaviour {
   
   public static bool IsUpgradeBuffs() {
     bool is_available = false;
-    for (int j = 0; j < 5; j++) {
+    for (int j = 0; j < 4; j++) {
       int price_index = (Reg.Upgrades[j] < 2) ? Reg.Upgrades[j] + 1 : Reg.Upgrades[j];
       int price = Config.Upgrades[j].price[price_index];  // следующая цена
       if (price != 0 && price <= Reg.Coins.x && Reg.Upgrades[j] < 2) {
@@ -351,7 +351,7 @@ public class InSceneShop : MonoBehaviour {
 
   public static bool IsUpgradeDecor() {
     bool is_available = false;
-    for (int j = 5; j < Config.Upgrades.Length; j++) {
+    for (int j = 4; j < Config.Upgrades.Length; j++) {
       int price = Config.Upgrades[j].price[1];
       if (price != 0 && price <= Reg.Coins.x && Reg.Upgrades[j] == 0) {
         is_available = true;

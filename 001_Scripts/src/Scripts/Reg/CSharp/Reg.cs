@@ -110,6 +110,8 @@ public class Reg : MonoBehaviour {
         CameraUI.name = "CameraUI";
         DontDestroyOnLoad(CameraUI);
 
+        Config.ReadUpgradesConfig();
+        CachedDecorIcons = Resources.LoadAll<Sprite>("decor_icons");
         Loc.Init();
     }
 
