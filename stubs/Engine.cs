@@ -8,11 +8,8 @@ namespace UnityEngine {
     public static class Time {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float timeScale { get; set; } = 1;
-        public static int frameCount { get; private set; }
-        internal static void Advance(float _dt) { deltaTime = _dt * timeScale; time += deltaTime; frameCount++; }
-        internal static void Reset() { time = deltaTime = 0; frameCount = 0; timeScale = 1; }
+        internal static void Advance(float _dt) { deltaTime = _dt; time += deltaTime; }
+        internal static void Reset() { time = deltaTime = 0; }
     }
 
     public static class Debug {
@@ -90,10 +87,8 @@ namespace UnityEngine {
     public static class Screen {
         public static int width { get; private set; } = 1366;
         public static int height { get; private set; } = 768;
-        public static bool fullScreen { get; set; }
         public static void SetResolution(int _w, int _h, bool _fullscreen) {
             if (_w > 0 && _h > 0) { width = _w; height = _h; }
-            fullScreen = _fullscreen;
         }
     }
 
@@ -125,7 +120,6 @@ namespace UnityEngine {
         Material mat;
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material material { get { return mat ?? (mat = new Material()); } set { mat = value; } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
@@ -133,8 +127,6 @@ namespace UnityEngine {
     public class SpriteRenderer : Renderer {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public override Bounds bounds {
             get {
                 if (sprite == null) return base.bounds;
@@ -148,14 +140,11 @@ namespace UnityEngine {
 
     public class MeshRenderer : Renderer { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class TextMesh : Component {
         public string text { get; set; } = "";
         public Color color { get; set; } = Color.white;
         public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1;
-        public TextAnchor anchor { get; set; }
     }
 
     #endregion
@@ -206,10 +195,8 @@ namespace UnityEngine {
         readonly List<Particle> particles = new List<Particle>();
         public bool isPlaying { get; private set; }
         public MainModule main { get { return new MainModule { owner = this }; } }
-        public int particleCount { get { return particles.Count; } }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Clear() { particles.Clear(); }
         public void Emit(int _count) { for (int i = 0; i < _count && particles.Count < maxParticles; i++) particles.Add(new Particle { position = transform.position, remainingLifetime = 1 }); }
         public int GetParticles(Particle[] _out) {
             int n = Math.Min(_out.Length, particles.Count);
@@ -227,9 +214,6 @@ namespace UnityEngine {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public string state { get; private set; }
         public void Play(string _state) { state = _state; }
-        public void SetTrigger(string _name) { parameters[_name] = true; }
-        public void SetBool(string _name, bool _value) { parameters[_name] = _value; }
-        public void SetInteger(string _name, int _value) { parameters[_name] = _value; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int _layer) { return new AnimatorStateInfo { length = 1 }; }
     }
 

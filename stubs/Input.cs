@@ -17,10 +17,8 @@ namespace UnityEngine {
 
     public class Camera : Behaviour {
         public float orthographicSize { get; set; } = 3.84f;
-        public bool orthographic { get; set; } = true;
         public float depth { get; set; }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
 
         public static Camera main {
@@ -51,7 +49,7 @@ namespace UnityEngine {
     }
 
     public static class Input {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
         static float scroll;
         static Collider2D hover, pressed;
@@ -62,8 +60,6 @@ namespace UnityEngine {
         public static bool GetMouseButtonUp(int _b) { return buttonsUp[_b]; }
         public static bool GetKey(KeyCode _k) { return held.Contains(_k); }
         public static bool GetKeyDown(KeyCode _k) { return down.Contains(_k); }
-        public static bool GetKeyUp(KeyCode _k) { return up.Contains(_k); }
-        public static bool anyKeyDown { get { return down.Count > 0 || Array.IndexOf(buttonsDown, true) >= 0; } }
         public static float GetAxis(string _axis) { return _axis == "Mouse ScrollWheel" ? scroll : 0; }
 
         #region The host's side
@@ -104,7 +100,6 @@ namespace UnityEngine {
             if (buttonsUp[0] && pressed != null) {
                 Collider2D p = pressed; pressed = null;
                 Send(p, "OnMouseUp");
-                if (p == hover) Send(p, "OnMouseUpAsButton");
             }
             EventSystems.EventSystem.DispatchPointer(buttonsDown[0], buttonsUp[0]);
         }
@@ -124,13 +119,13 @@ namespace UnityEngine {
         }
 
         internal static void EndFrame() {
-            down.Clear(); up.UnionWith(held); held.Clear();
+            down.Clear(); held.Clear();
             Array.Clear(buttonsDown, 0, 3); Array.Clear(buttonsUp, 0, 3);
             scroll = 0;
         }
 
         internal static void Clear() {
-            EndFrame(); up.Clear(); Array.Clear(buttons, 0, 3);
+            EndFrame(); Array.Clear(buttons, 0, 3);
             hover = pressed = null; mousePosition = Vector3.zero;
         }
 
@@ -141,7 +136,6 @@ namespace UnityEngine {
 
     public class Collider2D : Behaviour {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
         internal virtual bool Contains(Vector2 _p) { return false; }
         internal virtual Bounds WorldBounds { get { return new Bounds(transform.position, Vector3.zero); } }
         public Bounds bounds { get { return WorldBounds; } }
@@ -205,7 +199,6 @@ namespace UnityEngine {
         }
     }
 
-    public class PolygonCollider2D : BoxCollider2D { }
 
     public struct ContactFilter2D {
         public bool useDepth;
@@ -231,10 +224,6 @@ namespace UnityEngine {
         // a zero direction tests the point, as the game uses it
         public static RaycastHit2D[] RaycastAll(Vector2 _origin, Vector2 _direction, float _distance = float.PositiveInfinity) {
             return Under(_origin).ConvertAll(c => new RaycastHit2D { collider = c, point = _origin }).ToArray();
-        }
-        public static RaycastHit2D Raycast(Vector2 _origin, Vector2 _direction, float _distance = float.PositiveInfinity) {
-            RaycastHit2D[] all = RaycastAll(_origin, _direction, _distance);
-            return all.Length > 0 ? all[0] : new RaycastHit2D();
         }
     }
 

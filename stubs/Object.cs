@@ -7,7 +7,6 @@ using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object {
@@ -17,7 +16,6 @@ namespace UnityEngine {
         string ownName = "";
 
         public virtual string name { get { return ownName; } set { ownName = value; } }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return id; }
@@ -37,7 +35,6 @@ namespace UnityEngine {
             if (IsNull(_obj)) return;
             PlayerLoop.ScheduleDestroy(_obj, Time.time + _t);
         }
-        public static void DestroyImmediate(Object _obj) { if (!IsNull(_obj)) PlayerLoop.DestroyNow(_obj); }
 
         public static void DontDestroyOnLoad(Object _obj) {
             GameObject go = _obj as GameObject ?? (_obj as Component)?.gameObject;
@@ -45,14 +42,6 @@ namespace UnityEngine {
             go.transform.root.gameObject.MoveToScene(SceneManager.DontDestroyScene);
         }
 
-        public static T FindObjectOfType<T>() where T : Object {
-            foreach (GameObject go in PlayerLoop.AllObjects()) {
-                if (!go.activeInHierarchy) continue;
-                if (typeof(GameObject) == typeof(T)) return go as T;
-                foreach (Component c in go.components) if (c is T t && !c.destroyed) return t;
-            }
-            return null;
-        }
 
         public static T Instantiate<T>(T _original) where T : Object { return (T)Instantiate((Object)_original, null, false); }
         public static T Instantiate<T>(T _original, Transform _parent) where T : Object { return (T)Instantiate((Object)_original, _parent, false); }
@@ -84,10 +73,7 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string _t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string _t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float _a, float _b) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type _t) { } }
 
     public class GameObject : Object {
         internal readonly List<Component> components = new List<Component>();
@@ -96,7 +82,6 @@ namespace UnityEngine {
         Transform tr;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfFlag; } }
@@ -188,9 +173,6 @@ namespace UnityEngine {
             if (!received && _options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + _method + " has no receiver!");
         }
-        public void BroadcastMessage(string _method, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver) {
-            foreach (Transform t in tr.GetComponentsInChildren<Transform>()) t.gameObject.SendMessage(_method, _value, SendMessageOptions.DontRequireReceiver);
-        }
 
         public static GameObject Find(string _name) {
             foreach (GameObject go in PlayerLoop.AllObjects()) {
@@ -198,14 +180,6 @@ namespace UnityEngine {
                 if (_name.Contains("/") ? go.transform.Path().EndsWith(_name.TrimStart('/')) : go.name == _name) return go;
             }
             return null;
-        }
-        public static GameObject FindWithTag(string _tag) { return FindGameObjectWithTag(_tag); }
-        public static GameObject FindGameObjectWithTag(string _tag) {
-            foreach (GameObject go in PlayerLoop.AllObjects()) if (go.activeInHierarchy && go.tag == _tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string _tag) {
-            return PlayerLoop.AllObjects().FindAll(go => go.activeInHierarchy && go.tag == _tag).ToArray();
         }
     }
 
@@ -229,7 +203,6 @@ namespace UnityEngine {
         public void SendMessage(string _method, object _value) { go.SendMessage(_method, _value); }
         public void SendMessage(string _method, SendMessageOptions _options) { go.SendMessage(_method, _options); }
         public void SendMessage(string _method, object _value, SendMessageOptions _options) { go.SendMessage(_method, _value, _options); }
-        public void BroadcastMessage(string _method, object _value = null) { go.BroadcastMessage(_method, _value); }
     }
 
     public class Behaviour : Component {
@@ -251,7 +224,6 @@ namespace UnityEngine {
         internal bool awoken, started, enabledCalled;
         internal readonly List<Coroutine> routines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; }
         public static void print(object _message) { Debug.Log(_message); }
 
         public Coroutine StartCoroutine(IEnumerator _routine) { return PlayerLoop.StartRoutine(this, _routine); }
@@ -264,7 +236,6 @@ namespace UnityEngine {
         public void InvokeRepeating(string _method, float _time, float _repeat) { PlayerLoop.AddInvoke(this, _method, _time, _repeat); }
         public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
         public void CancelInvoke(string _method) { PlayerLoop.CancelInvoke(this, _method); }
-        public bool IsInvoking(string _method) { return PlayerLoop.IsInvoking(this, _method); }
     }
 
     // Copies a hierarchy as Unity's Instantiate does
@@ -282,7 +253,7 @@ namespace UnityEngine {
 
         static GameObject CopyTree(GameObject _src, Dictionary<Object, Object> _map) {
             GameObject go = new GameObject(_src.name, _src.transform.GetType());
-            go.tag = _src.tag; go.layer = _src.layer; go.activeSelfFlag = _src.activeSelfFlag;
+            go.tag = _src.tag; go.activeSelfFlag = _src.activeSelfFlag;
             _map[_src] = go;
             Transform st = _src.transform;
             _map[st] = go.transform;

@@ -188,9 +188,6 @@ namespace UnityEngine {
             invokes.RemoveAll(i => i.target == _mb && (_method == null || i.method == _method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour _mb, string _method) {
-            return invokes.Exists(i => i.target == _mb && i.method == _method);
-        }
 
         static void RunRoutines(bool _endOfFrame) {
             foreach (Coroutine c in routines.ToArray()) {

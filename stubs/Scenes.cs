@@ -8,12 +8,10 @@ namespace UnityEngine {
     internal class SceneData {
         public string name;
         public readonly List<GameObject> roots = new List<GameObject>();
-        public bool loaded;
     }
 
     public class AsyncOperation : YieldInstruction {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1 : 0; } }
         public bool allowSceneActivation { get; set; } = true;
     }
 }
@@ -25,8 +23,6 @@ namespace UnityEngine.SceneManagement {
         internal SceneData data;
         internal Scene(SceneData _data) { data = _data; }
         public string name { get { return data?.name; } }
-        public bool isLoaded { get { return data != null && data.loaded; } }
-        public bool IsValid() { return data != null; }
         public GameObject[] GetRootGameObjects() { return data == null ? new GameObject[0] : data.roots.ToArray(); }
         public void GetRootGameObjects(List<GameObject> _roots) { _roots.Clear(); if (data != null) _roots.AddRange(data.roots); }
         public static bool operator ==(Scene _a, Scene _b) { return _a.data == _b.data; }
@@ -41,15 +37,13 @@ namespace UnityEngine.SceneManagement {
         static readonly List<KeyValuePair<SceneData, AsyncOperation>> loads = new List<KeyValuePair<SceneData, AsyncOperation>>();
         static readonly List<KeyValuePair<SceneData, AsyncOperation>> unloads = new List<KeyValuePair<SceneData, AsyncOperation>>();
         static SceneData active;
-        internal static readonly SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
+        internal static readonly SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
 
         /// <summary>The host registers the code that builds a scene (Unity's scene asset).</summary>
         public static void Register(string _name, Action _builder) { builders[_name] = _builder; }
 
         public static int sceneCount { get { return scenes.Count; } }
         public static Scene GetSceneAt(int _index) { return new Scene(scenes[_index]); }
-        public static Scene GetActiveScene() { return new Scene(ActiveData()); }
-        public static Scene GetSceneByName(string _name) { return new Scene(scenes.Find(s => s.name == _name)); }
         public static bool SetActiveScene(Scene _scene) {
             if (_scene.data == null || !scenes.Contains(_scene.data)) return false;
             active = _scene.data;
@@ -58,7 +52,7 @@ namespace UnityEngine.SceneManagement {
 
         internal static SceneData ActiveData() {
             if (active == null || !scenes.Contains(active)) {
-                if (scenes.Count == 0) scenes.Add(new SceneData { name = "Untitled", loaded = true });
+                if (scenes.Count == 0) scenes.Add(new SceneData { name = "Untitled" });
                 active = scenes[0];
             }
             return active;
@@ -95,7 +89,6 @@ namespace UnityEngine.SceneManagement {
             PlayerLoop.Loading = _scene;
             try { builders[_scene.name](); }
             finally { PlayerLoop.Loading = outer; }
-            _scene.loaded = true;
             foreach (GameObject go in _scene.roots.ToArray()) go.Awaken();
         }
 
@@ -125,7 +118,6 @@ namespace UnityEngine.SceneManagement {
             foreach (KeyValuePair<SceneData, AsyncOperation> u in unloads.ToArray()) {
                 unloads.Remove(u);
                 scenes.Remove(u.Key);
-                u.Key.loaded = false;
                 if (active == u.Key) active = scenes.Count > 0 ? scenes[0] : null;
                 u.Value.isDone = true;
             }

@@ -40,14 +40,6 @@ namespace UnityEngine {
         }
         static float Div(float _a, float _b) { return _b == 0 ? 0 : _a / _b; }
 
-        public int GetSiblingIndex() { return parentTr == null ? 0 : parentTr.children.IndexOf(this); }
-        public void SetSiblingIndex(int _index) {
-            if (parentTr == null) return;
-            parentTr.children.Remove(this);
-            parentTr.children.Insert(Math.Max(0, Math.Min(_index, parentTr.children.Count)), this);
-        }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public Transform Find(string _path) {
             Transform t = this;
@@ -71,7 +63,6 @@ namespace UnityEngine {
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale {
             get { return parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale); }
@@ -89,10 +80,6 @@ namespace UnityEngine {
             return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
         }
 
-        public void Translate(Vector3 _d) { position += rotation * _d; }
-        public void Translate(float _x, float _y, float _z) { Translate(new Vector3(_x, _y, _z)); }
-        public void Rotate(Vector3 _euler) { localRotation = localRotation * Quaternion.Euler(_euler); }
-        public void Rotate(float _x, float _y, float _z) { Rotate(new Vector3(_x, _y, _z)); }
         public void RotateAround(Vector3 _point, Vector3 _axis, float _angle) {
             Quaternion q = Quaternion.AngleAxis(_angle, _axis);
             position = _point + q * (position - _point);

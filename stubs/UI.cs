@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace UnityEngine {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class RectTransform : Transform {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
@@ -18,14 +17,11 @@ namespace UnityEngine {
     }
 
     public class Canvas : Behaviour {
-        public RenderMode renderMode { get; set; } = RenderMode.WorldSpace;
-        public int sortingOrder { get; set; }
     }
 
     public class CanvasGroup : Component {
         public float alpha { get; set; } = 1;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public struct CharacterInfo {
@@ -110,7 +106,6 @@ namespace UnityEngine.UI {
     public class Selectable : Behaviour {
         public bool interactable { get; set; } = true;
         public SpriteState spriteState { get; set; }
-        public Graphic targetGraphic { get; set; }
         public virtual void Select() { EventSystem.selected = gameObject; }
         internal bool Usable() {
             if (!isActiveAndEnabled || !interactable) return false;
@@ -192,7 +187,6 @@ namespace UnityEngine.EventSystems {
 
     public class PointerEventData : BaseEventData {
         public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
         public PointerEventData(EventSystem _system) : base(_system) { }
     }
 
@@ -225,9 +219,7 @@ namespace UnityEngine.EventSystems {
                 if (!go.activeInHierarchy) continue;
                 Graphic g = go.GetComponent<Graphic>();
                 if (g == null || !g.enabled || !g.raycastTarget || g.rectTransform == null) continue;
-                bool blocked = false;
-                foreach (CanvasGroup cg in go.GetComponentsInParentAll<CanvasGroup>()) blocked |= !cg.blocksRaycasts;
-                if (!blocked && g.rectTransform.ContainsWorld(w)) _results.Add(new RaycastResult { gameObject = go });
+                if (g.rectTransform.ContainsWorld(w)) _results.Add(new RaycastResult { gameObject = go });
             }
         }
 
