@@ -1,5 +1,5 @@
 // The start: `dotnet run --project example -- <SceneName>` loads that scene as Unity's player would, then reads the
-// host's commands from standard input, one a line, until `quit` or the end of input.
+// host's commands from standard input, one a line, until `quit`, the end of input or the game's Application.Quit.
 using System;
 
 namespace Example {
@@ -12,7 +12,7 @@ namespace Example {
             Host.Start(_args[0]);
             string line;
             while ((line = Console.ReadLine()) != null) {
-                if (!Host.Run(line)) break;
+                if (!Host.Run(line) || UnityEngine.Application.isQuitting) break;
             }
             return 0;
         }

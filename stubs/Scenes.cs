@@ -103,9 +103,15 @@ namespace UnityEngine.SceneManagement {
         public static AsyncOperation UnloadSceneAsync(string _name) {
             SceneData s = scenes.Find(x => x.name == _name);
             if (s == null) { Debug.LogError("Scene to unload is invalid"); return null; }
-            return UnloadData(s);
+            return UnloadLoaded(s);
         }
-        public static AsyncOperation UnloadSceneAsync(Scene _scene) { return _scene.data == null ? null : UnloadData(_scene.data); }
+        public static AsyncOperation UnloadSceneAsync(Scene _scene) { return _scene.data == null ? null : UnloadLoaded(_scene.data); }
+
+        // as in Unity, the last loaded scene is not unloaded
+        static AsyncOperation UnloadLoaded(SceneData _s) {
+            if (scenes.Count - unloads.Count <= 1) { Debug.LogError("Unloading the last loaded scene " + _s.name + " is not supported"); return null; }
+            return UnloadData(_s);
+        }
 
         static AsyncOperation UnloadData(SceneData _s) {
             AsyncOperation op = new AsyncOperation();

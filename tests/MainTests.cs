@@ -169,5 +169,25 @@ namespace Tests {
             Assert.Equal(blue, (Color32)still.sprite.texture.GetPixel(5, 5));
             Assert.Equal(new Color32(160, 160, 160, 255), (Color32)still.color);
         }
+
+        [Fact]
+        public void AfterAnOfficeVisitTheMapRecordsALevelWon() {
+            TestHost.Start("ScreenMain", null, Saves());
+            NewPlayer("Anna");
+            Host.Press("ButtonOffice");
+            Host.Wait(1.5f);
+            Host.Click(5.63f, 3.3f);            // the office's exit
+            Host.Wait(1.5f);
+            Host.Press("ButtonMap");
+            Host.Wait(1.5f);
+            Host.Click(0, -0.56f);              // level 1, won
+            Host.Wait(0.5f);
+            for (int i = 0; i < 5; i++) Host.Click(-0.97f + 0.4f * i, 0.12f - 0.4f * i);
+            Host.Wait(1);
+            Host.Press("ButtonExit");
+            Host.Wait(1.2f);
+            Assert.Equal(3, Reg.LevelData[0]);
+            Assert.Contains("Glow", Host.Show("frame_level_2"));
+        }
     }
 }

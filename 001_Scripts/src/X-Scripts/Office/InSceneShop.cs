@@ -179,12 +179,12 @@ public class InSceneShop : MonoBehaviour {
   } 
   
   int GetUpdatingQuad() {
-    for ( int i = NumBuffs; i < Reg.Upgrades.Length; i++) {
+    for ( int i = NumBuffs; i < Config.Upgrades.Length; i++) {
       if (Reg.Upgrades[i] == 0) {
         return (int)Mathf.Floor((i - NumBuffs) / NumInQuad);
       }
     }
-    return (int)Mathf.Floor((Reg.Upgrades.Length - NumBuffs - 1) / NumInQuad);
+    return (int)Mathf.Floor((Config.Upgrades.Length - NumBuffs - 1) / NumInQuad);
   }
 
   void BuyBonus(int _num_buff) {

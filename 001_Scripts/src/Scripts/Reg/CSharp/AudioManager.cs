@@ -32,6 +32,7 @@ public class AudioManager : MonoBehaviour {
 
     private void Play (string _name) {
         Source.clip = Resources.Load<AudioClip>(_name);
+        Source.volume = Reg.VolumeMusic;
         Source.Play();
     }
 }

@@ -22,6 +22,7 @@ public class ScreenMapTiles : ScreenBase {
 		Self = this;
 
 		Reg.PreCaching("ScreenMap");
+		Reg.IsFree = false;
 
 		Config.ReadMapConfig();
 		Config.ReadChapter();
