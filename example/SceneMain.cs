@@ -1,4 +1,4 @@
-// The main screen: the player's name, the buttons to the office, the map, the credits, the settings and out of the
+// The main screen: the player's name, the buttons to the office (by numbers or free), the map, the credits, the settings and out of the
 // game, and the picture that paints itself (MainCanvas) beside its static copy.
 using Evberio.Painting;
 using UnityEngine;
@@ -22,6 +22,7 @@ namespace Example {
             ui.localScale = new Vector3(0.01f, 0.01f, 1);
             Set(main, "Player", UIText("Player", ui, 0, 330));
             UIButton("ButtonOffice", ui, -450, -300, main.OpenOffice);
+            UIButton("ButtonFree", ui, -450, -200, main.OpenOfficeFree);
             UIButton("ButtonMap", ui, -150, -300, main.OpenMap);
             UIButton("ButtonCredits", ui, 150, -300, main.OpenCredits);
             UIButton("ButtonSettings", ui, 450, -300, main.OpenSettings);

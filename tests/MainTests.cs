@@ -14,7 +14,7 @@ namespace Tests {
         // the game's statics back as at a start, for the other screens' tests
         public void Dispose() {
             new SaveData(0, "Cheater");
-            Reg.PlayerName = "Cheater"; Reg.PlayerData = null; PaintManager.FilledAreas = null;
+            Reg.PlayerName = "Cheater"; Reg.PlayerData = null; PaintManager.FilledAreas = null; PaintManager.IsPaintByNumbers = true;
         }
 
         static string Saves() { return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")); }
@@ -168,6 +168,54 @@ namespace Tests {
             SpriteRenderer still = GameObject.Find("PictureStatic").GetComponentInChildren<SpriteRenderer>();
             Assert.Equal(blue, (Color32)still.sprite.texture.GetPixel(5, 5));
             Assert.Equal(new Color32(160, 160, 160, 255), (Color32)still.color);
+        }
+
+        [Fact]
+        public void TheFreeButtonOpensTheOfficeInFreePaintingAndTheOfficeButtonByNumbers() {
+            TestHost.Start("ScreenMain", null, Saves());
+            NewPlayer("Anna");
+            Host.Press("ButtonFree");
+            Host.Wait(1.5f);
+            Assert.Equal(Loc.GetString("FREE_INFO"), Host.Find<Text>("Message").text);
+            Host.Press("ButtonOK");
+            Host.Click(-3.84f, 1.25f);          // the first frame opens the painter over the office
+            Host.Wait(1);
+            Assert.NotNull(Host.Find<ColorPicker>("Picker"));
+            Assert.Null(Host.Find<Button>("button_hint"));
+            Color32 green = new Color32(128, 255, 0, 255), blue = new Color32(2, 0, 255, 255);
+            Host.Click(5.08f, -0.1f); Host.Click(-3.4f, -2.2f);
+            Host.Click(6f, -0.1f); Host.Click(-3.4f, 2.1f);
+            Host.Press("button_menu");
+            Host.Wait(0.5f);
+            Host.Press("ButtonExit");           // saved on leaving
+            Host.Wait(1);
+            Host.Click(5.63f, 3.3f);
+            Host.Wait(1.5f);
+            Host.Press("ButtonFree");
+            Host.Wait(1.5f);
+            Assert.Null(Host.Find<Text>("Message"));
+            Color32[] preview = GameObject.Find("level_0").transform.Find("icon").GetComponent<SpriteRenderer>().sprite.texture.GetPixels32();
+            Assert.Contains(green, preview);
+            Assert.Contains(blue, preview);
+            Host.Click(-3.84f, 1.25f);
+            Host.Wait(1);
+            Host.Click(-1.2f, 0);               // not saved: Restart takes it back
+            Host.Press("button_menu");
+            Host.Wait(0.5f);
+            Host.Press("ButtonRestart");
+            Host.Wait(0.5f);
+            Assert.Equal(Color.white, PaintCanvas.Self.Areas[2].color);
+            Assert.Equal(green, (Color32)PaintCanvas.Self.Areas[0].color);
+            Assert.Equal(blue, (Color32)PaintCanvas.Self.Areas[1].color);
+            Host.Press("button_menu");
+            Host.Wait(0.5f);
+            Host.Press("ButtonExit");
+            Host.Wait(1);
+            Host.Click(5.63f, 3.3f);
+            Host.Wait(1.5f);
+            Host.Press("ButtonOffice");
+            Host.Wait(1.5f);
+            Assert.True(PaintManager.IsPaintByNumbers);
         }
 
         [Fact]

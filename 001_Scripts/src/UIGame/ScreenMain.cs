@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// main screen: the player's profile, the way to the office and to the map
+// main screen: the player's profile, the way to the office (painting by numbers or free) and to the map
 public class ScreenMain : ScreenBase
 {
     static public ScreenMain Self;
@@ -46,6 +46,12 @@ public class ScreenMain : ScreenBase
     /* button methods */
     public void OpenOffice()
     {
+        Evberio.Painting.PaintManager.IsPaintByNumbers = true;
+        ForwardToScene("ScreenOffice");
+    }
+    public void OpenOfficeFree()
+    {
+        Evberio.Painting.PaintManager.IsPaintByNumbers = false;
         ForwardToScene("ScreenOffice");
     }
     public void OpenMap()

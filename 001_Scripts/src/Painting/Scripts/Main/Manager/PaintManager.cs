@@ -697,12 +697,12 @@ namespace Evberio.Painting {
                 Destroy(sr.gameObject);
                 Destroy(sr);
             }
-            foreach (PaintButtonColor pb in ColorButtons) {
+            if (ColorButtons != null) foreach (PaintButtonColor pb in ColorButtons) {
                 Destroy(pb.gameObject);
                 Destroy(pb);
             }
             AreaNumbers.Clear();
-            ColorButtons.Clear();
+            if (ColorButtons != null) ColorButtons.Clear();
             AreaNumbers = null;
             ColorButtons = null;
             FilledAreas[Reg.LevelCurrent].List.Clear();
