@@ -1,5 +1,5 @@
-// The main screen: the player's name, the buttons to the office (by numbers or free), the map, the credits, the settings and out of the
-// game, and the picture that paints itself (MainCanvas) beside its static copy.
+// The main screen: the player's name, the buttons to the office (by numbers or free), the map, the credits, the
+// settings and out of the game, and the picture that paints itself (MainCanvas) beside its static copy.
 using Evberio.Painting;
 using UnityEngine;
 using UnityEngine.SceneManagement;
