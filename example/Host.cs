@@ -121,7 +121,7 @@ namespace Example {
                     case "key": Key(a[1]); break;
                     case "scroll": Scroll(N(a[1])); break;
                     case "press": Press(a[1]); break;
-                    case "type": Type(a[1], _line.Trim().Substring(_line.Trim().IndexOf(a[1]) + a[1].Length).TrimStart()); break;
+                    case "type": Type(a[1], _line.Trim().Substring(_line.Trim().IndexOf(a[1], a[0].Length) + a[1].Length).TrimStart()); break;
                     case "wait": Wait(N(a[1])); break;
                     case "show": Console.Write(Show(a.Length > 1 ? a[1] : "")); break;
                     case "quit": return false;

@@ -12,7 +12,7 @@ namespace Example {
                 UIText("Title", box, 0, 150);
                 Set(w, "Comment", UIText("Comment", box, 0, -50));
                 InputField f = UI("Editor", box, 0, 50, 500, 60, typeof(Image), typeof(InputField)).GetComponent<InputField>();
-                UIText("Placeholder", f.transform, 0, 0, 480);
+                f.placeholder = UIText("Placeholder", f.transform, 0, 0, 480);
                 f.textComponent = UIText("Text", f.transform, 0, 0, 480);
                 f.onValueChanged.AddListener(s => w.OnEditorUpdate());
                 Set(w, "Editor", f);
@@ -57,9 +57,11 @@ namespace Example {
                 }
                 UIButton("ButtonOK", box, 0, -170, w.Continue);
             });
-            // the help's pages, each with its arrows, on one canvas that WHelp moves; a click on the window closes it
+            // the help's pages, each with its arrows, on one canvas that WHelp moves; a click on the window (the whole
+            // screen) closes it
             Resources.RegisterPrefab("WindowHelp", go => {
                 go.transform.localScale = new Vector3(0.01f, 0.01f, 1);
+                ((RectTransform)go.transform).sizeDelta = new Vector2(1366, 768);
                 go.AddComponent<CanvasGroup>();
                 go.AddComponent<Image>();
                 WHelp w = go.AddComponent<WHelp>();
@@ -72,7 +74,7 @@ namespace Example {
                     UIButton("ButtonLeft", page, -330, -220, w.ShiftLeft);
                     UIButton("ButtonRight", page, 330, -220, w.ShiftRight);
                 }
-            });
+            }, typeof(RectTransform));
         }
 
         static T Window<T>(GameObject _go, out Transform _box) where T : WBase {

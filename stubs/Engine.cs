@@ -45,12 +45,12 @@ namespace UnityEngine {
         /// <summary>The host registers an asset (a prefab built in code, a TextAsset, a sprite sheet) under its path.</summary>
         public static void Register(string _path, Object _asset) { assets[_path] = _asset; }
         public static void RegisterAll(string _path, Object[] _assets) { sheets[_path] = _assets; }
-        /// <summary>The host builds a prefab: its objects belong to no scene and get no messages until instantiated.</summary>
-        public static GameObject RegisterPrefab(string _path, Action<GameObject> _build) {
+        /// <summary>The host builds a prefab (its root with the given components): its objects belong to no scene and get no messages until instantiated.</summary>
+        public static GameObject RegisterPrefab(string _path, Action<GameObject> _build, params Type[] _components) {
             bool outer = PlayerLoop.AssetMode;
             PlayerLoop.AssetMode = true;
             try {
-                GameObject go = new GameObject(_path);
+                GameObject go = new GameObject(_path, _components);
                 _build(go);
                 Register(_path, go);
                 return go;

@@ -151,12 +151,13 @@ namespace UnityEngine.UI {
         public class OnChangeEvent : UnityEvent<string> { }
         string t = "";
         public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnChangeEvent onEndEdit { get; set; } = new OnChangeEvent();
-        // as Unity: a new value sends onValueChanged
+        // as Unity: a new value sends onValueChanged; the placeholder shows while the text is empty
         public string text {
             get { return t; }
-            set { string n = value ?? ""; if (n == t) return; t = n; if (textComponent != null) textComponent.text = n; onValueChanged.Invoke(t); }
+            set { string n = value ?? ""; if (n == t) return; t = n; if (textComponent != null) textComponent.text = n; if (placeholder != null) placeholder.enabled = n == ""; onValueChanged.Invoke(t); }
         }
         public void ActivateInputField() { Select(); }
     }

@@ -36,6 +36,7 @@ namespace Tests {
             Assert.Equal(0.5f, Opacity());
             Assert.False(Host.Find<Button>("ButtonOK").interactable);
             Host.Type("Editor", "Anna");
+            Assert.False(Host.Find<Text>("Placeholder").enabled);   // the name typed shows alone
             Assert.True(Host.Press("ButtonOK"));
             Assert.Equal("snd_click", Reg.AudioSound.lastPlayed.name);
             Host.Wait(0.5f);
@@ -112,7 +113,7 @@ namespace Tests {
             Host.Wait(0.6f);
             Assert.False(Host.Find<Button>("ButtonRight").interactable);
             Assert.Equal("Drag each block onto the nest.", Host.Find<Text>("Label18").text);
-            Host.Press("WindowHelp(Clone)");
+            Host.Click(6, 3);   // on the window, off its page
             Host.Wait(0.5f);
             Assert.Null(GameObject.Find("Pages"));
             ScreenMain.Self.StartCoroutine(ScreenMain.Self.ShowHelp(0, 0));

@@ -1,5 +1,7 @@
 // The map (ScreenMapTiles): level 1 opened from its frame, won, and the map back with its stars and level 2 open; then
-// the rules: locked levels and chapters (and the cheater), the item, dialog and chapter that a level won gives.
+// the rules: locked levels and chapters (and the cheater), the item, dialog and chapter that a level won gives, and
+// dialog lines that leave out their character's part or their character.
+using System.IO;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -85,6 +87,19 @@ namespace Tests {
             Host.Click(-5.4f, 3.3f);   // chapter 2, open now: the view moves to its first level
             Host.Wait(1.2f);
             Assert.Equal(3.5f, Camera.main.transform.position.x, 2);
+        }
+
+        [Fact]
+        public void ADialogLineMayLeaveOutItsCharactersPartOrItsCharacter() {
+            string data = TestHost.CopyData(), loc = Path.Combine(data, "loc", "strings.txt");
+            File.WriteAllText(loc, File.ReadAllText(loc).Replace("(1.0)The first", "(1)The first").Replace("(2.1)Take", "Take"));
+            TestHost.Start("ScreenMap", data);
+            Reg.LevelData[0] = 3; Reg.LevelMax = 2;
+            Map.AfterLevel();
+            Host.Wait(1.1f);
+            Assert.Equal("The first picture is done!", Host.Find<Text>("Reply").text);
+            Host.Click(0, 0);
+            Assert.Equal("Take this key: it opens the next chapter.", Host.Find<Text>("Reply").text);
         }
     }
 }

@@ -129,11 +129,11 @@ public class WDialog : MonoBehaviour
         if(++num_reply < texts.Count)
         {
             string[] s = texts[num_reply].Split('(', ')');
-            string[] x = s[1].Split('.');
+            string[] x = (s.Length == 1 ? "2" : s[1]).Split('.'); // no char data: as LoadDialog
             int c;
             int p;
             Int32.TryParse(x[0], out c);
-            Int32.TryParse(x[1], out p);
+            Int32.TryParse(x.Length > 1 ? x[1] : null, out p);
             // special case: no char
             if(--c < 0)
             {

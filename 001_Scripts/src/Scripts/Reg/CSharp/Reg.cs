@@ -119,6 +119,7 @@ public class Reg : MonoBehaviour {
 
     public static bool GetCurrentPlayerData () { // Запрос самого свежего игрока 
         Saver.InitializeDefault();
+        PlayerName = null; // no player until a slot gives one
         int max_id = 0;
         for (int i = 0; i < 6; i++) { // Слоты игроков
             if (File.Exists(Path.Combine(Saver.MySavingPath, SaveFileName+i+".sav"))) {

@@ -98,7 +98,7 @@ public class Trophy : SpriteButton {
         LeanTween.cancel(Desc.gameObject);
         if (_active)
         {
-            Desc.gameObject.transform.localPosition = new Vector3(StartX, Desc.gameObject.transform.localPosition.y);
+            Desc.gameObject.transform.localPosition = new Vector3(StartX, StartY);
             LeanTween.moveLocal(Desc.gameObject, new Vector2(NextX, NextY), 0.3f).setEaseInOutSine().setOnStart(() => {
                 DescActive(true);
             });
