@@ -145,6 +145,13 @@ namespace Tests {
         }
 
         [Fact]
+        public void APixelsAreaIsTheAreaOfItsId() {
+            Start(true);
+            Assert.Equal(1, PaintCanvas.Self.GetAreaData(20, 20).id);
+            Assert.Equal(5, PaintCanvas.Self.GetAreaData(74, 75).id);  // the last area
+        }
+
+        [Fact]
         public void RestartFromTheInGameWindowClearsThePicture() {
             Start(true);
             Host.Wait(1);

@@ -571,7 +571,7 @@ namespace Evberio.Painting {
 		}
 
 		public AreaData GetAreaData (int _x, int _y) {
-			return Areas[DataIds[_y * Xmax + _x]];
+			return Areas[DataIds[_y * Xmax + _x] - 1];
 		}
 		
 		private void SetPixAndId (int _x, int _y, int _id) {
