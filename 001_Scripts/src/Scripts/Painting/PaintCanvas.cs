@@ -675,8 +675,8 @@ namespace Evberio.Painting {
 			int max = 0;
 			int max_dx = 0;
 			int max_dy = 0;
-			int xa = _p.x + _dim.x;
-			int ya = _p.y + _dim.y;
+			int xa = _p.x + _dim.x + 1;
+			int ya = _p.y + _dim.y + 1;
 			Stack<Point> FStack = new Stack<Point> ();
 			
 			int[] cache = new int[xa + 1];
