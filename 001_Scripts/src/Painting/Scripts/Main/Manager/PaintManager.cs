@@ -249,6 +249,7 @@ namespace Evberio.Painting {
 			PaintUI.Self.SetDropper(true);
 			PaintUI.Self.SetBacks(true);
             PaintUI.Self.SetManualToggler(false);
+			PaintUI.Self.Picker.onValueChanged.RemoveAllListeners();
 			PaintUI.Self.Picker.onValueChanged.AddListener((Color color) => {
                 PaintCanvas.Self.CurrentColor = color;
 				PaintUI.Self.ProgressCurrent.SetColor(PaintCanvas.Self.CurrentColor);
@@ -649,6 +650,7 @@ namespace Evberio.Painting {
 			byte[] bytes;
 			bytes = t.EncodeToPNG ();
 			File.WriteAllBytes (pngPath0, bytes);
+			Destroy (t);
 			t = new Texture2D (Canvas.Xmax, Canvas.Ymax, TextureFormat.RGBA32, false);
 			for (int x = 0; x < Canvas.Xmax; x++) {
 				for (int y = 0; y < Canvas.Ymax; y++) {	
@@ -662,6 +664,7 @@ namespace Evberio.Painting {
 			}
 			bytes = t.EncodeToPNG ();
 			File.WriteAllBytes (pngPath, bytes);
+			Destroy (t);
 			Debug.Log (bytes.Length / 1024 + "Kb was saved as: " + nameOfData);
 			print ("Exporting done.");
 		}
