@@ -38,6 +38,7 @@ namespace Evberio.Painting
             if (Areas != null)
             {
                 Areas.Clear();
+                Destroy(Sprite.sprite.texture); // the display texture made in Start
             }
         }
         void Start()
