@@ -1,5 +1,6 @@
 // Config's readers whose screens are not in this project: comics, cards and match levels, each from a file of its own.
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -48,6 +49,28 @@ namespace Tests {
             Config.ReadLevelMatch(12);
             Assert.Equal(new int[,] { { 0, 3 }, { 1, 4 }, { 2, 5 } }, Config.Matrix);
             Assert.Empty(Config.SceneColors);
+        }
+
+        [Fact]
+        public void NumbersWithADotReadTheSameUnderACommaDecimalCulture() {
+            string d = TestHost.CopyData(), map = Path.Combine(d, "xml/map/");
+            File.WriteAllText(map + "points.tmx", File.ReadAllText(map + "points.tmx").Replace("x=\"1033\" y=\"560\"", "x=\"1033.6\" y=\"560.4\""));
+            File.WriteAllText(map + "map.tmx", File.ReadAllText(map + "map.tmx").Replace("x=\"1500\" y=\"300\"", "x=\"1500.5\" y=\"300.5\""));
+            CultureInfo was = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try {
+                ComicsGiveStripsAndAnimations();
+                CardsGiveTheTiledObjects();
+                Environment.SetEnvironmentVariable("STREAMING_ASSETS_PATH", d);
+                Config.Points = null;
+                Config.ReadMapConfig();
+                Config.ReadMapTmx();
+                Assert.Equal((1033, 560, 1500, 300), (Config.Points[1].x, Config.Points[1].y, Config.MapObjects[1].x, Config.MapObjects[1].y));
+                // the shipped painter level 3: its second area's number has scale 5.656854
+                Assert.Equal(5.656854f, Config.ReadPaintData(Path.Combine(TestHost.Shipped, "painter/levels/3.xml"))[1].scale);
+            } finally {
+                CultureInfo.CurrentCulture = was;
+            }
         }
 
         [Fact]

@@ -52,8 +52,8 @@ public class Config : MonoBehaviour {
 			Points = new ImportedObject[objectIdNodes.Count];					
 			for (int i = 0; i < objectIdNodes.Count; ++i) {
 				var node = objectIdNodes[i];
-				Points[i].x = (int)float.Parse(node.Attributes[3].InnerText);
-				Points[i].y = (int)float.Parse(node.Attributes[4].InnerText);
+				Points[i].x = (int)float.Parse(node.Attributes[3].InnerText, System.Globalization.CultureInfo.InvariantCulture);
+				Points[i].y = (int)float.Parse(node.Attributes[4].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}	
 
 			xmlData = Reg.FileReader.ReadFile(Path.Combine(Application.streamingAssetsPath,"xml/map/tasks.xml"));
@@ -177,8 +177,8 @@ public class Config : MonoBehaviour {
 			tileInfo.width = int.Parse(node.Attributes.GetNamedItem("width").InnerText);
 			tileInfo.height = int.Parse(node.Attributes.GetNamedItem("height").InnerText);
 			tileInfo.id = int.Parse(node.Attributes.GetNamedItem("gid").InnerText);
-			tileInfo.x = (int)float.Parse(node.Attributes.GetNamedItem("x").InnerText);
-			tileInfo.y = (int)float.Parse(node.Attributes.GetNamedItem("y").InnerText);
+			tileInfo.x = (int)float.Parse(node.Attributes.GetNamedItem("x").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+			tileInfo.y = (int)float.Parse(node.Attributes.GetNamedItem("y").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			MapObjects.Add(tileInfo);
 
 		}
@@ -238,7 +238,7 @@ public class Config : MonoBehaviour {
 			
 			area.px = GetXmlNodeAttrInt(node,"px");
 			area.py = GetXmlNodeAttrInt(node,"py");
-			area.scale = float.Parse(GetXmlNodeAttribute(node,"scale"));
+			area.scale = float.Parse(GetXmlNodeAttribute(node,"scale"), System.Globalization.CultureInfo.InvariantCulture);
 			Color c;
 			ColorUtility.TryParseHtmlString("#" + GetXmlNodeAttribute(node,"color"), out c);
 			area.color = c;
@@ -444,10 +444,10 @@ public class Config : MonoBehaviour {
 				var ynode = node.Attributes.GetNamedItem("y");
 				var rotnode = node.Attributes.GetNamedItem("rotation");
 				if (gidnode != null) {
-					Cards[i].x = (int)float.Parse(xnode.InnerText);
-					Cards[i].y = (int)float.Parse(ynode.InnerText);
+					Cards[i].x = (int)float.Parse(xnode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
+					Cards[i].y = (int)float.Parse(ynode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 					Cards[i].type = int.Parse(gidnode.InnerText);
-					Cards[i].angle = rotnode == null ? 0 : (int)float.Parse(rotnode.InnerText);
+					Cards[i].angle = rotnode == null ? 0 : (int)float.Parse(rotnode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}	
 		}
@@ -461,7 +461,7 @@ public class Config : MonoBehaviour {
 	}
 
 	private static float NormalizeFloatAttr(XmlNode _node) {
-		return _node == null || float.IsNaN(float.Parse(_node.InnerText)) ? float.PositiveInfinity : float.Parse(_node.InnerText);
+		return _node == null || float.IsNaN(float.Parse(_node.InnerText, System.Globalization.CultureInfo.InvariantCulture)) ? float.PositiveInfinity : float.Parse(_node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static void CoinsMax() {
