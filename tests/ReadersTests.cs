@@ -1,4 +1,5 @@
-// Config's readers whose screens are not in this project: comics, cards and match levels, each from a file of its own.
+// Config's readers whose screens are not in this project: comics, cards and match levels, each from a file of its own;
+// and the data files' numbers under a comma-decimal culture.
 using System;
 using System.Globalization;
 using System.IO;
@@ -66,8 +67,10 @@ namespace Tests {
                 Config.ReadMapConfig();
                 Config.ReadMapTmx();
                 Assert.Equal((1033, 560, 1500, 300), (Config.Points[1].x, Config.Points[1].y, Config.MapObjects[1].x, Config.MapObjects[1].y));
-                // the shipped painter level 3: its second area's number has scale 5.656854
-                Assert.Equal(5.656854f, Config.ReadPaintData(Path.Combine(TestHost.Shipped, "painter/levels/3.xml"))[1].scale);
+                // the shipped painter level 3: its second area's number has scale 5.656854, and is written back so
+                var area = Config.ReadPaintData(Path.Combine(TestHost.Shipped, "painter/levels/3.xml"))[1];
+                Assert.Equal(5.656854f, area.scale);
+                Assert.Contains("scale=\"5.656854\"", area.ToString());
             } finally {
                 CultureInfo.CurrentCulture = was;
             }

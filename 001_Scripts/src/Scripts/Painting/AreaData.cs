@@ -20,7 +20,7 @@ namespace Evberio.Painting {
 		public override string ToString () {
 			Color32 c = color;
 			return "<area id=\"" + id + "\" x=\"" + x + "\" y=\"" + y + "\" width=\"" + width + "\" height=\"" + height +
-				"\" px=\"" + px + "\" py=\"" + py + "\" scale=\"" + scale +
+				"\" px=\"" + px + "\" py=\"" + py + "\" scale=\"" + scale.ToString (System.Globalization.CultureInfo.InvariantCulture) +
 				"\" color=\"" + c.r.ToString ("X2") + c.g.ToString ("X2") + c.b.ToString ("X2") + "\" />";
 		}
 	}
