@@ -1,4 +1,5 @@
 // The XML/JSON parser library (002_Belroren): XMLParse, JSONParse, ExperimentalXML.
+using System.Globalization;
 using ExperimentalXML;
 using JSONParse;
 using UnityEngine;
@@ -40,13 +41,34 @@ namespace Tests {
 
         [Fact]
         public void ShortTagsAndAttributesWithoutValues() {
-            // a short tag ends in " />"; "/>" right after a value or name is read as part of it
+            // a short tag ends in "/>", with or without a space before it
             XMLTag t = "<a><d show /><b k=v /><e>x</e></a>".parseAsXML();
             Assert.Equal(new[] { "d", "b", "e" }, t.insideTags.ConvertAll(x => x.name).ToArray());
             Assert.Equal("show", t.inside("d").attributes[0].name);
             Assert.Null(t.inside("d").attributeValue("show"));
             Assert.Equal("v", t.inside("b").attributeValue("k"));
             Assert.Equal("x", t.inside("e").content);
+        }
+
+        [Fact]
+        public void SlashRightAfterTheNameOrLastValueEndsAShortTag() {
+            Assert.Equal("<a><b></b><c k=\"v\"></c><e>x</e></a>", Line("<a><b/><c k=\"v\"/><e>x</e></a>".parseAsXML()));
+        }
+
+        [Fact]
+        public void QuotedValuesKeepTheirSpacesAndAnyWhiteSpaceSeparates() {
+            XMLTag t = "<a\tt=\"big forest\"\n   k=v />".parseAsXML();
+            Assert.Equal("a", t.name);
+            Assert.Equal(new[] { "t=\"big forest\"", "k=v" }, t.attributes.ConvertAll(x => x.ToString()).ToArray());
+        }
+
+        [Fact]
+        public void ContentToFloatReadsAPointInAnyCulture() {
+            CultureInfo c = CultureInfo.CurrentCulture;
+            try {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(2.5f, "<s>2.5</s>".parseAsXML().contentToFloat);
+            } finally { CultureInfo.CurrentCulture = c; }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using JSONParse;
 using UnityEngine;
 
@@ -49,13 +50,13 @@ namespace XMLParse
 			bool shortTag = false;
 			int j = 0;
 
-			string[] attrs = s.Split(' ');
+			MatchCollection attrs = Regex.Matches(s, "(?:\"[^\"]*\"|'[^']*'|\\S)+"); // split at white space outside quoted values
 
-			for (int i = 0; i < attrs.Length; i++)
+			for (int i = 0; i < attrs.Count; i++)
 			{
-				string xAt = attrs[i];
+				string xAt = attrs[i].Value;
 				if (xAt == "/")
-					shortTag = i == attrs.Length - 1;
+					shortTag = i == attrs.Count - 1;
 				else
 				{
 					j = xAt.IndexOf('=');
@@ -84,17 +85,18 @@ namespace XMLParse
 			}
 			
 			int nextAtt = IndexOf('>', idx);
-			int spacePos = IndexOf (' ', idx);
+			int endAtt = nextAtt > idx && xmlString[nextAtt - 1] == '/' ? nextAtt - 1 : nextAtt; // a short tag's "/>"
+			int spacePos = xmlString.IndexOfAny (new char[] { ' ', '\t', '\r', '\n' }, idx);
 
-			if (spacePos == -1 || nextAtt < spacePos)
-				spacePos = nextAtt;
+			if (spacePos == -1 || endAtt < spacePos)
+				spacePos = endAtt;
 
-			isShortTag = false;
+			isShortTag = endAtt < nextAtt;
 			
 			attributes = new List<XMLAttribute>();
 
-			if (nextAtt - spacePos > 1) // if there is more than one character inside the brackets
-				isShortTag = processAttributes(xmlString.Substring (spacePos + 1, nextAtt - spacePos - 1));
+			if (endAtt - spacePos > 1) // if there is more than one character inside the brackets
+				isShortTag = processAttributes(xmlString.Substring (spacePos + 1, endAtt - spacePos - 1)) || isShortTag;
 
 			if (nextAtt == -1) return false;
 			
@@ -226,7 +228,7 @@ namespace XMLParse
 		}
 		
 
-		public float contentToFloat { get { return float.Parse(content); } }
+		public float contentToFloat { get { return float.Parse(content, System.Globalization.CultureInfo.InvariantCulture); } }
 
 
 		public bool IsEmpty { get { return string.IsNullOrEmpty (name); } }
