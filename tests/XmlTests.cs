@@ -1,5 +1,6 @@
 // The XML/JSON parser library (002_Belroren): XMLParse, JSONParse, ExperimentalXML.
 using System.Globalization;
+using System.Text.Json;
 using ExperimentalXML;
 using JSONParse;
 using UnityEngine;
@@ -31,6 +32,16 @@ namespace Tests {
             JSONObject j = JSONObject.fromXMLTag(t);
             Assert.Equal("{\"level\":{\"#text\":\"forest\",\"@num\":\"3\",\"size\":{\"@w\":\"10\"}}}", j.ToString(true));
             Assert.True(j.toXMLTag().perfectlyEquals(t));
+        }
+
+        [Fact]
+        public void JsonEscapesQuotesBackslashesAndNewlines() {
+            XMLTag t = "<a k=\"v\">say \\ \"hi\"\nnow<b show /></a>".parseAsXML();
+            JSONObject j = JSONObject.fromXMLTag(t);
+            JsonElement a = JsonDocument.Parse(j.ToString(true)).RootElement.GetProperty("a");
+            Assert.Equal("say \\ \"hi\"\nnow", a.GetProperty("#text").GetString());
+            Assert.Equal("\"v\"", a.GetProperty("@k").GetString());
+            Assert.True(j.toXMLTag().perfectlyEquals(t)); // a value-less attribute stays one
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace JSONParse
 				sb.Append('{');
 			
 			if (string.IsNullOrEmpty(name))
-				sb.Append("null");
+				sb.Append('[');
 			else
 			{
 				sb.Append('"');
@@ -167,7 +167,7 @@ namespace JSONParse
 				{
 					sb.Append ("\"#text\":");
 					sb.Append ('"');
-					sb.Append (content);
+					sb.Append (escape (content));
 					sb.Append ('"');
 					sb.Append (',');
 				}
@@ -187,11 +187,24 @@ namespace JSONParse
 				else
 				{
 					sb.Append('"');
-					sb.Append (content);
+					sb.Append (escape (content));
 					sb.Append('"');
 				}
 			}
 
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Escapes the quotes, backslashes and control characters of a JSON string value.
+		/// </summary>
+		static string escape (string s)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (char c in s)
+				if (c == '"' || c == '\\') sb.Append('\\').Append(c);
+				else if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+				else sb.Append(c);
 			return sb.ToString();
 		}
 
@@ -242,7 +255,7 @@ namespace JSONParse
 			{
 				if (ja is JSONObject)
 				{
-					if (ja.name[0] == '@' && !string.IsNullOrEmpty((ja as JSONObject).content))
+					if (ja.name[0] == '@')
 						x.attributes.Add (new XMLAttribute(ja.name.Substring(1), (ja as JSONObject).content));
 					else
 						x.insideTags.Add (ja.toXMLTag());
