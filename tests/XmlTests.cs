@@ -74,6 +74,12 @@ namespace Tests {
         }
 
         [Fact]
+        public void AttributesCompareWithNull() {
+            XMLAttribute a = new XMLAttribute("k", "v"), n = null;
+            Assert.True(n == null && a != null && n != a && !(a == n) && a == new XMLAttribute("k", "v"));
+        }
+
+        [Fact]
         public void ContentToFloatReadsAPointInAnyCulture() {
             CultureInfo c = CultureInfo.CurrentCulture;
             try {

@@ -46,22 +46,22 @@ namespace XMLParse
 		
 		public override bool Equals (object obj)
 		{
-			return CompareTo(obj)==0? true : false;
+			return obj is XMLAttribute && CompareTo(obj)==0? true : false;
 		}
 		
 		public bool Equals(XMLAttribute other)
 		{
-			return CompareTo(other) == 0 ? true : false;
+			return !ReferenceEquals(other, null) && CompareTo(other) == 0 ? true : false;
 		}
 		
 		public static bool operator == (XMLAttribute a, XMLAttribute b)
 		{
-			return a.Equals(b);
+			return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
 		}
 		
 		public static bool operator != (XMLAttribute a, XMLAttribute b)
 		{
-			return !(a.Equals(b));
+			return !(a == b);
 		}
 		
 		
@@ -79,10 +79,10 @@ namespace XMLParse
 		{
 			XMLAttribute x = new XMLAttribute();
 			
-			if (!string.IsNullOrEmpty (this.name))
+			if (this.name != null)
 				x.name = this.name;
 			
-			if (!string.IsNullOrEmpty (this.value))
+			if (this.value != null)
 				x.value = this.value;
 			
 			return x;
