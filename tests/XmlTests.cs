@@ -146,6 +146,8 @@ namespace Tests {
             // at the top, with no tag to copy into, it stays as it is
             Assert.Equal("<template-repeat repeat=2><cell></cell></template-repeat>",
                 Line("<template-repeat repeat=2><cell /></template-repeat>".parseWithEvaluation()));
+            Assert.Equal("<g><c show= n=1></c><c show= n=0></c></g>",
+                Line("<g><template-repeat repeat=2 repeat-value=#><c show n=# /></template-repeat></g>".parseWithEvaluation()));
         }
     }
 }

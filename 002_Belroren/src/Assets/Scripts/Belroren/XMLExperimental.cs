@@ -33,7 +33,7 @@ namespace ExperimentalXML
 				if (int.TryParse( t.attributeValue("repeat"), out c ))
 				{
 					string rVal = t.attributeValue("repeat-value");
-					bool replace = rVal != null;
+					bool replace = !string.IsNullOrEmpty(rVal);
 					bool parX = t.IsParentEmpty;
 					while (c-- > 0)
 					{
@@ -47,7 +47,7 @@ namespace ExperimentalXML
 								List<string> atVals = cp.allAttributeValues();
 								for (int i = 0; i < atVals.Count; i++)
 								{
-									if (atVals[i].IndexOf( rVal ) >= 0)
+									if (atVals[i] != null && atVals[i].IndexOf( rVal ) >= 0)
 										cp.attributes[i].value = cp.attributes[i].value.Replace( rVal, x );
 								}
 							}
