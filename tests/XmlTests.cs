@@ -1,4 +1,6 @@
 // The XML/JSON parser library (002_Belroren): XMLParse, JSONParse, ExperimentalXML.
+using System.Globalization;
+using System.Text.Json;
 using ExperimentalXML;
 using JSONParse;
 using UnityEngine;
@@ -33,6 +35,16 @@ namespace Tests {
         }
 
         [Fact]
+        public void JsonEscapesQuotesBackslashesAndNewlines() {
+            XMLTag t = "<a k=\"v\">say \\ \"hi\"\nnow<b show /></a>".parseAsXML();
+            JSONObject j = JSONObject.fromXMLTag(t);
+            JsonElement a = JsonDocument.Parse(j.ToString(true)).RootElement.GetProperty("a");
+            Assert.Equal("say \\ \"hi\"\nnow", a.GetProperty("#text").GetString());
+            Assert.Equal("\"v\"", a.GetProperty("@k").GetString());
+            Assert.True(j.toXMLTag().perfectlyEquals(t)); // a value-less attribute stays one
+        }
+
+        [Fact]
         public void EvaluatesTemplates() {
             XMLTag t = "<ui><template name=button><img src=b.png /><text>OK</text></template><button /><row><button /></row></ui>".parseWithEvaluation();
             Assert.Equal("<ui><row><img src=b.png></img><text>OK</text></row><img src=b.png></img><text>OK</text></ui>", Line(t));
@@ -40,13 +52,40 @@ namespace Tests {
 
         [Fact]
         public void ShortTagsAndAttributesWithoutValues() {
-            // a short tag ends in " />"; "/>" right after a value or name is read as part of it
+            // a short tag ends in "/>", with or without a space before it
             XMLTag t = "<a><d show /><b k=v /><e>x</e></a>".parseAsXML();
             Assert.Equal(new[] { "d", "b", "e" }, t.insideTags.ConvertAll(x => x.name).ToArray());
             Assert.Equal("show", t.inside("d").attributes[0].name);
             Assert.Null(t.inside("d").attributeValue("show"));
             Assert.Equal("v", t.inside("b").attributeValue("k"));
             Assert.Equal("x", t.inside("e").content);
+        }
+
+        [Fact]
+        public void SlashRightAfterTheNameOrLastValueEndsAShortTag() {
+            Assert.Equal("<a><b></b><c k=\"v\"></c><e>x</e></a>", Line("<a><b/><c k=\"v\"/><e>x</e></a>".parseAsXML()));
+        }
+
+        [Fact]
+        public void QuotedValuesKeepTheirSpacesAndAnyWhiteSpaceSeparates() {
+            XMLTag t = "<a\tt=\"big forest\"\n   k=v />".parseAsXML();
+            Assert.Equal("a", t.name);
+            Assert.Equal(new[] { "t=\"big forest\"", "k=v" }, t.attributes.ConvertAll(x => x.ToString()).ToArray());
+        }
+
+        [Fact]
+        public void AttributesCompareWithNull() {
+            XMLAttribute a = new XMLAttribute("k", "v"), n = null;
+            Assert.True(n == null && a != null && n != a && !(a == n) && a == new XMLAttribute("k", "v"));
+        }
+
+        [Fact]
+        public void ContentToFloatReadsAPointInAnyCulture() {
+            CultureInfo c = CultureInfo.CurrentCulture;
+            try {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(2.5f, "<s>2.5</s>".parseAsXML().contentToFloat);
+            } finally { CultureInfo.CurrentCulture = c; }
         }
 
         [Fact]
@@ -107,6 +146,8 @@ namespace Tests {
             // at the top, with no tag to copy into, it stays as it is
             Assert.Equal("<template-repeat repeat=2><cell></cell></template-repeat>",
                 Line("<template-repeat repeat=2><cell /></template-repeat>".parseWithEvaluation()));
+            Assert.Equal("<g><c show= n=1></c><c show= n=0></c></g>",
+                Line("<g><template-repeat repeat=2 repeat-value=#><c show n=# /></template-repeat></g>".parseWithEvaluation()));
         }
     }
 }
