@@ -1,5 +1,6 @@
 // The colour mosaic game (ScreenMosaics): level 1 (5x5: three red cells, then two green, on the diagonal) played to
 // the summary, and the rules on level 2 (10x5: blue, red, green; red first).
+using System.IO;
 using System.Linq;
 using Example;
 using SaveGameFree;
@@ -12,9 +13,9 @@ namespace Tests {
         static ScreenMosaics Screen { get { return ScreenMosaics.Self; } }
 
         // level 1 started on its own; level 2 loaded over a blank scene in the map's place, as the map opens it
-        static void Play(int _level, string _player = "Cheater") {
+        static void Play(int _level, string _player = "Cheater", string _data = null) {
             SceneManager.Register("Map", () => { });
-            TestHost.Start(_level == 1 ? "ScreenMosaics" : "Map");
+            TestHost.Start(_level == 1 ? "ScreenMosaics" : "Map", _data);
             Reg.PlayerData = new SaveData(0, _player);   // a profile to save to, its help pages seen
             Reg.Help.AddRange(new[] { 0, 1 });
             if (_level == 1) return;
@@ -102,6 +103,17 @@ namespace Tests {
             Host.Wait(0.5f);
             Assert.Contains("text=\"Colour complete!\"", Host.Show("MessageFlying"));
             Assert.Equal("digit_2", Clues(1));   // green now
+        }
+
+        [Fact]
+        public void ALevelWithAnEmptyLineGetsItsQuestion() {
+            string data = TestHost.CopyData();   // level 1 with one cell: its other rows and columns empty
+            File.WriteAllText(Path.Combine(data, "xml/levels/mosaics/01.tmx"), "<map><layer><data>\n3,1,1,1,1\n"
+                + string.Concat(Enumerable.Repeat("1,1,1,1,1\n", 4)) + "</data></layer></map>");
+            UnityEngine.Random.InitState(1);
+            Play(1, _data: data);
+            Host.Wait(0.5f);
+            Assert.Contains("digit_question", Host.Show("Digit(Clone)"));
         }
 
         [Fact]

@@ -526,7 +526,7 @@ public class ScreenMosaics : ScreenGame
 			if (go) {
 				int idx = Reg.Rand (DigitsCols.Length);
 				int idy = Reg.Rand (GetDigitsCol(idx).Count);
-				if (DigitsCols [idx] [idy] == null) {
+				if (DigitsCols [idx].Length == 0 || DigitsCols [idx] [idy] == null) {
 					go_next = true;
 				} else {
 					SetQuestion (DigitsCols [idx] [idy]);
@@ -535,7 +535,7 @@ public class ScreenMosaics : ScreenGame
 			} else {
 				int idx = Reg.Rand (DigitsRows.Length);
 				int idy = Reg.Rand (GetDigitsRow(idx).Count);
-				if (DigitsRows [idx] [idy] == null) {
+				if (DigitsRows [idx].Length == 0 || DigitsRows [idx] [idy] == null) {
 					go_next = true;
 				} else {
 					SetQuestion (DigitsRows [idx] [idy]);
