@@ -29,13 +29,10 @@ namespace Tests {
 
         static Vector2 At(int _x, int _y) { return new Vector2(Screen.CellsOffX + 0.4f * _x, Screen.CellsOffY - 0.4f * _y); }
         static void Click(int _x, int _y, int _b = 0) { Host.Click(At(_x, _y).x, At(_x, _y).y, _b); }
-        // a drag along a line, resting a frame on its last cell as a hand does
+        static void Mouse(int _x, int _y) { Host.Mouse(At(_x, _y).x, At(_x, _y).y); }
+        // a drag along a line, the button released on the frame the pointer comes to its last cell
         static void Chain(int _x1, int _y1, int _x2, int _y2, int _b = 0) {
-            Host.Mouse(At(_x1, _y1).x, At(_x1, _y1).y);
-            Host.Down(_b);
-            Host.Mouse(At(_x2, _y2).x, At(_x2, _y2).y);
-            Host.Frame();
-            Host.Up(_b);
+            Host.Drag(At(_x1, _y1).x, At(_x1, _y1).y, At(_x2, _y2).x, At(_x2, _y2).y, _b);
             Host.Wait(0.5f);
         }
 
@@ -103,6 +100,19 @@ namespace Tests {
             Host.Wait(0.5f);
             Assert.Contains("text=\"Colour complete!\"", Host.Show("MessageFlying"));
             Assert.Equal("digit_2", Clues(1));   // green now
+        }
+
+        [Fact]
+        public void AReleaseEndsTheChainWhereverThePointerGoes() {
+            Play(2);
+            Mouse(0, 2); Host.Down(); Mouse(2, 2);
+            Input.SetButton(0, false);
+            Mouse(3, 2);   // released as the pointer crosses into the next cell: the chain shown opens
+            Host.Wait(0.5f);
+            Assert.True(Cell(0, 2).IsOpened && Cell(2, 2).IsOpened && !Cell(3, 2).IsOpened);
+            Mouse(9, 0); Host.Down(); Host.Mouse(0, -3); Host.Up();   // released off the field: nothing stays pressed
+            Click(8, 0, 1);
+            Assert.Equal(("cells_1_48", 0), (Shows(8, 0), Mistakes));
         }
 
         [Fact]

@@ -1477,7 +1477,7 @@ public class ScreenMosaics : ScreenGame
 
 			if (MousePoint.x == MousePointPrev.x && MousePoint.y == MousePointPrev.y) {
 				if (IsCursorOut ()) {
-					if (ChainLength != 0)
+					if (ChainLength != 0 || Input.GetMouseButtonUp (0) || Input.GetMouseButtonUp (1))
 						BreakChain ();
 					if (Input.GetMouseButtonDown (0) || Input.GetMouseButtonDown (1)) {
 						ClearBuffCalls ();
@@ -1515,6 +1515,7 @@ public class ScreenMosaics : ScreenGame
 				}
 					
 				MousePointPrev = MousePoint;
+				OnAction ();	//	the buttons of this frame, at the new cell
 			}
 		}
 	}
