@@ -143,7 +143,8 @@ namespace Tests {
         [Fact]
         public void RestartStartsTheLevelOver() {
             Play(2);
-            Click(0, 2); Click(0, 0);
+            Click(0, 2); Click(0, 0); Click(1, 0);
+            Host.Wait(0.5f);   // (1, 0) a mistake: a bottle flies away
             Assert.True(Cell(0, 2).IsOpened);
             Host.Click(6.2f, 3.3f);   // the menu
             Host.Wait(0.5f);
@@ -151,6 +152,7 @@ namespace Tests {
             Host.Wait(0.5f);
             Assert.False(Cell(0, 2).IsOpened);
             Assert.Equal(("cells_1_0", 0), (Shows(0, 0), Mistakes));
+            Assert.True(Host.Find<MistakeCounter>("Mistakes").GetComponentsInChildren<SpriteRenderer>().All(s => s.color.a == 1));   // the lost bottle is back
             Assert.Null(Host.Find<WIngame>("WindowIngame(Clone)"));
             Host.Click(6.2f, 3.3f);
             Host.Wait(0.5f);

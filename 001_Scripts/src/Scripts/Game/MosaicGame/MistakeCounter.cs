@@ -73,6 +73,7 @@ public class MistakeCounter : MonoBehaviour
             Mistakes[i].transform.position = new Vector2(gameObject.transform.position.x + Pos[MistakeMax - 4][i].x, gameObject.transform.position.y + Pos[MistakeMax - 4][i].y);
 
             Mistakes[i].transform.localScale = Scales[MistakeMax - 4];
+            Tween.SetAlphaSprite(Mistakes[i], 1);
         }
     }
 
