@@ -127,6 +127,17 @@ namespace Tests {
         }
 
         [Fact]
+        public void AMessageShowsItsIconBesideTheTextEachTime() {
+            Play(2);
+            for (int i = 0; i < 3; i++) {
+                Screen.Message(0, 1, "10", true, FlyingMessage.Size.Nrm);   // as a coin's message, the pooled one again
+                Transform m = Host.Find<FlyingMessage>("MessageFlying").transform;
+                Assert.Equal(-0.4, m.GetChild(0).localPosition.x - m.GetChild(1).localPosition.x, 3);
+                Host.Wait(2);
+            }
+        }
+
+        [Fact]
         public void MistakesFlyBottlesAndTheLastOneLosesTheLevel() {
             Play(2);
             foreach (int x in new[] { 0, 1, 2, 3 }) Click(x, 0);

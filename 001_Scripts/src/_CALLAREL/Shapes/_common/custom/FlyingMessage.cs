@@ -18,7 +18,7 @@ public class FlyingMessage : MonoBehaviour {
         text.text = _message;
         icon.enabled = _icon_visible;
         if (icon.enabled) {
-            icon.transform.position = new Vector2(icon.transform.position.x - 0.4f, icon.transform.position.y);
+            icon.transform.position = new Vector2(text.transform.position.x - 0.4f, icon.transform.position.y);
         }
 
         this.transform.position = new Vector2(_x, _y);
