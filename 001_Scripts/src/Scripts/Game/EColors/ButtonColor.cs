@@ -32,6 +32,9 @@ public class ButtonColor : MonoBehaviour
         {
             Sprites[ColorSpriteId].color = Var.Colors[Config.SceneColors[Id]] * new Color(ColorNorm, ColorNorm, ColorNorm);
             Sprites[ColorPatchId].sprite = null;
+            SetActive(true);
+            Sprites[ColorSpriteId].enabled = true;
+            Sprites[ColorPatchId].enabled = true;
             SetComplete(false);
         }
         else
