@@ -43,7 +43,7 @@ public class SpriteButton : MonoBehaviour {
 	}
 
 	protected virtual void Awake () {
-		index_nact = sprites.Length - 1;
+		index_nact = Mathf.Min(sprites.Length, frames_in_pack) - 1;
 		index_down = index_down < frames_in_pack ? index_down : frames_in_pack - 1;
 		
 		sprite = GetComponentInChildren<SpriteRenderer>();
