@@ -108,6 +108,11 @@ public class RocketTrail : MonoBehaviour {
             OnFinish();
         }
         OnFinish = null;
+        if (sprite == null)
+        {
+            gameObject.SetActive(false);
+            return;
+        }
         Tween.scale(sprite.gameObject, Vector3.zero, 0.25f, 0f, LeanTweenType.linear, LeanTweenType.once, null, () => {
             gameObject.SetActive(false);
         });

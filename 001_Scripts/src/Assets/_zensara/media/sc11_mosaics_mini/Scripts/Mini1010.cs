@@ -78,11 +78,11 @@ public class Mini1010 : MonoBehaviour {
 					continue;
 				if (i<min.x)
 					min.x = i;
-				else if (i>max.x)
+				if (i>max.x)
 					max.x = i;
 				if (j<min.y)
 					min.y = j;
-				else if (j>max.y)
+				if (j>max.y)
 					max.y = j;
 			}
 		}
