@@ -1,5 +1,6 @@
 // The colour mosaic game (ScreenMosaics): level 1 (5x5: three red cells, then two green, on the diagonal) played to
 // the summary, and the rules on level 2 (10x5: blue, red, green; red first).
+using System.IO;
 using System.Linq;
 using Example;
 using SaveGameFree;
@@ -12,9 +13,9 @@ namespace Tests {
         static ScreenMosaics Screen { get { return ScreenMosaics.Self; } }
 
         // level 1 started on its own; level 2 loaded over a blank scene in the map's place, as the map opens it
-        static void Play(int _level, string _player = "Cheater") {
+        static void Play(int _level, string _player = "Cheater", string _data = null) {
             SceneManager.Register("Map", () => { });
-            TestHost.Start(_level == 1 ? "ScreenMosaics" : "Map");
+            TestHost.Start(_level == 1 ? "ScreenMosaics" : "Map", _data);
             Reg.PlayerData = new SaveData(0, _player);   // a profile to save to, its help pages seen
             Reg.Help.AddRange(new[] { 0, 1 });
             if (_level == 1) return;
@@ -28,13 +29,10 @@ namespace Tests {
 
         static Vector2 At(int _x, int _y) { return new Vector2(Screen.CellsOffX + 0.4f * _x, Screen.CellsOffY - 0.4f * _y); }
         static void Click(int _x, int _y, int _b = 0) { Host.Click(At(_x, _y).x, At(_x, _y).y, _b); }
-        // a drag along a line, resting a frame on its last cell as a hand does
+        static void Mouse(int _x, int _y) { Host.Mouse(At(_x, _y).x, At(_x, _y).y); }
+        // a drag along a line, the button released on the frame the pointer comes to its last cell
         static void Chain(int _x1, int _y1, int _x2, int _y2, int _b = 0) {
-            Host.Mouse(At(_x1, _y1).x, At(_x1, _y1).y);
-            Host.Down(_b);
-            Host.Mouse(At(_x2, _y2).x, At(_x2, _y2).y);
-            Host.Frame();
-            Host.Up(_b);
+            Host.Drag(At(_x1, _y1).x, At(_x1, _y1).y, At(_x2, _y2).x, At(_x2, _y2).y, _b);
             Host.Wait(0.5f);
         }
 
@@ -105,6 +103,41 @@ namespace Tests {
         }
 
         [Fact]
+        public void AReleaseEndsTheChainWhereverThePointerGoes() {
+            Play(2);
+            Mouse(0, 2); Host.Down(); Mouse(2, 2);
+            Input.SetButton(0, false);
+            Mouse(3, 2);   // released as the pointer crosses into the next cell: the chain shown opens
+            Host.Wait(0.5f);
+            Assert.True(Cell(0, 2).IsOpened && Cell(2, 2).IsOpened && !Cell(3, 2).IsOpened);
+            Mouse(9, 0); Host.Down(); Host.Mouse(0, -3); Host.Up();   // released off the field: nothing stays pressed
+            Click(8, 0, 1);
+            Assert.Equal(("cells_1_48", 0), (Shows(8, 0), Mistakes));
+        }
+
+        [Fact]
+        public void ALevelWithAnEmptyLineGetsItsQuestion() {
+            string data = TestHost.CopyData();   // level 1 with one cell: its other rows and columns empty
+            File.WriteAllText(Path.Combine(data, "xml/levels/mosaics/01.tmx"), "<map><layer><data>\n3,1,1,1,1\n"
+                + string.Concat(Enumerable.Repeat("1,1,1,1,1\n", 4)) + "</data></layer></map>");
+            UnityEngine.Random.InitState(1);
+            Play(1, _data: data);
+            Host.Wait(0.5f);
+            Assert.Contains("digit_question", Host.Show("Digit(Clone)"));
+        }
+
+        [Fact]
+        public void AMessageShowsItsIconBesideTheTextEachTime() {
+            Play(2);
+            for (int i = 0; i < 3; i++) {
+                Screen.Message(0, 1, "10", true, FlyingMessage.Size.Nrm);   // as a coin's message, the pooled one again
+                Transform m = Host.Find<FlyingMessage>("MessageFlying").transform;
+                Assert.Equal(-0.4, m.GetChild(0).localPosition.x - m.GetChild(1).localPosition.x, 3);
+                Host.Wait(2);
+            }
+        }
+
+        [Fact]
         public void MistakesFlyBottlesAndTheLastOneLosesTheLevel() {
             Play(2);
             foreach (int x in new[] { 0, 1, 2, 3 }) Click(x, 0);
@@ -121,7 +154,8 @@ namespace Tests {
         [Fact]
         public void RestartStartsTheLevelOver() {
             Play(2);
-            Click(0, 2); Click(0, 0);
+            Click(0, 2); Click(0, 0); Click(1, 0);
+            Host.Wait(0.5f);   // (1, 0) a mistake: a bottle flies away
             Assert.True(Cell(0, 2).IsOpened);
             Host.Click(6.2f, 3.3f);   // the menu
             Host.Wait(0.5f);
@@ -129,6 +163,7 @@ namespace Tests {
             Host.Wait(0.5f);
             Assert.False(Cell(0, 2).IsOpened);
             Assert.Equal(("cells_1_0", 0), (Shows(0, 0), Mistakes));
+            Assert.True(Host.Find<MistakeCounter>("Mistakes").GetComponentsInChildren<SpriteRenderer>().All(s => s.color.a == 1));   // the lost bottle is back
             Assert.Null(Host.Find<WIngame>("WindowIngame(Clone)"));
             Host.Click(6.2f, 3.3f);
             Host.Wait(0.5f);
