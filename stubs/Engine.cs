@@ -214,6 +214,7 @@ namespace UnityEngine {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public string state { get; private set; }
         public void Play(string _state) { state = _state; }
+        public void Update(float _deltaTime) { } // Play has switched the state already
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int _layer) { return new AnimatorStateInfo { length = 1 }; }
     }
 

@@ -21,6 +21,7 @@ public class BuffDog : MonoBehaviour {
 		Tween.move(gameObject, _dest, Vector3.Distance(transform.position, _dest) * 0.12f, 0f, LeanTweenType.linear, null, ()=>{
 			_onComplete();
 			Anim.Play("dog_jump");
+			Anim.Update(0); // the jump is the current state now, for its length below
 
 			Tween.alphaBrute(gameObject, 1,0, 0.5f, Anim.GetCurrentAnimatorStateInfo(0).length, LeanTweenType.linear,LeanTweenType.once,()=> {
 				transform.position = new Vector3(-8,0);
