@@ -31,6 +31,7 @@ namespace XMLParse
 		}
 
 		private bool ignoreComment = true; // ignore comments
+		private static readonly char[] whiteSpace = { ' ', '\t', '\r', '\n' }; // what ends a tag's name
 
 		private int IndexOf (char _c, int _i)
 		{
@@ -86,7 +87,7 @@ namespace XMLParse
 			
 			int nextAtt = IndexOf('>', idx);
 			int endAtt = nextAtt > idx && xmlString[nextAtt - 1] == '/' ? nextAtt - 1 : nextAtt; // a short tag's "/>"
-			int spacePos = xmlString.IndexOfAny (new char[] { ' ', '\t', '\r', '\n' }, idx);
+			int spacePos = xmlString.IndexOfAny (whiteSpace, idx);
 
 			if (spacePos == -1 || endAtt < spacePos)
 				spacePos = endAtt;
