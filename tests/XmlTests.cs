@@ -1,4 +1,4 @@
-// The XML/JSON parser library (002_Belroren): XMLParse, JSONParse, ExperimentalXML.
+// The XML/JSON parser library (Assets/Scripts/Belroren): XMLParse, JSONParse, ExperimentalXML.
 using System.Globalization;
 using System.Text.Json;
 using ExperimentalXML;
