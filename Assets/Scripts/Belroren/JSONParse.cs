@@ -75,21 +75,21 @@ namespace JSONParse
 
 		public List<XMLTag> toXMLTags ()
 		{
-			List<XMLTag> z = new List<XMLTag>();
+			List<XMLTag> tags = new List<XMLTag>();
 			
 			foreach (JOA j in inside)
 			{
-				var sqw = new XMLTag( name );
+				var tag = new XMLTag( name );
 
 				if (j is JSONObject || j.inside.Count == 1)
-					sqw.insideTags.Add( j.toXMLTag() );
+					tag.insideTags.Add( j.toXMLTag() );
 				else
-					sqw.insideTags.AddRange( j.toXMLTags() );
+					tag.insideTags.AddRange( j.toXMLTags() );
 				
-				z.Add(sqw);
+				tags.Add(tag);
 			}
 			
-			return z;
+			return tags;
 		}
 	}
 
@@ -224,18 +224,18 @@ namespace JSONParse
 			{
 				if (i < maxIdx && t.insideTags[i].name == t.insideTags[i+1].name)
 				{
-					JOA z = new JOA (t.insideTags[i].name);
-					z.inside.Add ( fromXMLTag( t.insideTags[i] ) );
-					z.inside.Add ( fromXMLTag( t.insideTags[i+1] ) );
+					JOA array = new JOA (t.insideTags[i].name);
+					array.inside.Add ( fromXMLTag( t.insideTags[i] ) );
+					array.inside.Add ( fromXMLTag( t.insideTags[i+1] ) );
 					
 					int j2 = 1;
 					while (i+j2 < maxIdx && t.insideTags[i].name == t.insideTags[i+j2+1].name)
 					{
-						z.inside.Add ( fromXMLTag( t.insideTags[i+j2+1] ) );
+						array.inside.Add ( fromXMLTag( t.insideTags[i+j2+1] ) );
 						j2++;
 					}
 					
-					j.inside.Add(z);
+					j.inside.Add(array);
 					i+=j2;
 				}
 				else
@@ -263,8 +263,7 @@ namespace JSONParse
 				else // if it's a json array
 					foreach (var ja2 in ja.inside)
 					{
-						var fd = ja2.toXMLTag();
-						x.insideTags.Add(fd);
+						x.insideTags.Add(ja2.toXMLTag());
 					}
 			}
 			

@@ -85,25 +85,25 @@ namespace XMLParse
 					return Read ();
 			}
 			
-			int nextAtt = IndexOf('>', idx);
-			int endAtt = nextAtt > idx && xmlString[nextAtt - 1] == '/' ? nextAtt - 1 : nextAtt; // a short tag's "/>"
+			int tagEnd = IndexOf('>', idx);
+			int endAtt = tagEnd > idx && xmlString[tagEnd - 1] == '/' ? tagEnd - 1 : tagEnd; // a short tag's "/>"
 			int spacePos = xmlString.IndexOfAny (whiteSpace, idx);
 
 			if (spacePos == -1 || endAtt < spacePos)
 				spacePos = endAtt;
 
-			isShortTag = endAtt < nextAtt;
+			isShortTag = endAtt < tagEnd;
 			
 			attributes = new List<XMLAttribute>();
 
 			if (endAtt - spacePos > 1) // if there is more than one character inside the brackets
 				isShortTag = processAttributes(xmlString.Substring (spacePos + 1, endAtt - spacePos - 1)) || isShortTag;
 
-			if (nextAtt == -1) return false;
+			if (tagEnd == -1) return false;
 			
 			tagName = xmlString.Substring(idx, spacePos - idx);
 			
-			idx = nextAtt;
+			idx = tagEnd;
 			if (tagName.StartsWith("/"))
 			{
 				isOpeningTag = false;
@@ -160,19 +160,19 @@ namespace XMLParse
 		public List<XMLTag> insideTags = new List<XMLTag>();
 
 
-		protected bool iss;
+		protected bool sorted;
 		/// <summary>
 		/// Is the tag sorted with other tags at the same level?
 		/// i.e. will inner tags be sorted too.
 		/// </summary>
 		public bool isSorted
 		{
-			get { return iss; }
+			get { return sorted; }
 			set
 			{
-				if (value && !iss) // only sort it, if it's true and it's not already sorted.
+				if (value && !sorted) // only sort it, if it's true and it's not already sorted.
 					insideTags.Sort();
-				iss = value;
+				sorted = value;
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace XMLParse
 
 		public XMLTag (bool sortInside)
 		{
-			iss = sortInside;
+			sorted = sortInside;
 		}
 
 		public XMLTag (string tagName)
@@ -244,7 +244,7 @@ namespace XMLParse
 		{
 			xtag.parent = this;
 			
-			if (iss)
+			if (sorted)
 			{
 				int i = insideTags.BinarySearch(xtag);
 				insideTags.Insert(i < 0? ~i : i, xtag);
@@ -255,7 +255,7 @@ namespace XMLParse
 
 		public bool removeInnerTag (XMLTag x) { return insideTags.Remove (x); }
 
-		public void removeInnerTag (int x) { insideTags.RemoveAt (x); }
+		public void removeInnerTag (int index) { insideTags.RemoveAt (index); }
 		
 		public void addAttribute (XMLAttribute xa) { attributes.Add (xa); }
 
@@ -265,7 +265,7 @@ namespace XMLParse
 
 		public int IndexOf (string tagName)
 		{
-			if (iss)
+			if (sorted)
 				return insideTags.BinarySearch (new XMLTag (tagName)); // if sorted, use array search, otherwise iterate through all
 
 			for (int i = 0; i < insideTags.Count; i++)
@@ -287,13 +287,13 @@ namespace XMLParse
 			if (insideTags.Count == 0) return null;
 			if (!recursive) return inside (tagName);
 			
-			XMLTag z;
+			XMLTag found;
 			foreach (XMLTag t in insideTags)
 			{
 				if (t.name == tagName) return t;
 				
-				z = t.inside (tagName, recursive);
-				if (z != null) return z;
+				found = t.inside (tagName, recursive);
+				if (found != null) return found;
 			}
 			
 			return null;
@@ -304,7 +304,7 @@ namespace XMLParse
 		{
 			List<XMLTag> xts = new List<XMLTag>();
 
-			if (iss)
+			if (sorted)
 			{
 				int i = insideTags.BinarySearch (new XMLTag(tagName));
 				if (i >= 0) // if it is in there, take it and do a linear search to get the other ones - they're guaranteed to be adjacent to it.
@@ -419,38 +419,38 @@ namespace XMLParse
 
 		protected string ToString (int tabs)
 		{
-			StringBuilder xts = new StringBuilder();
+			StringBuilder sb = new StringBuilder();
 
-			string tfi = tabsFromInt (tabs);
-			xts.Append(tfi);
+			string indent = tabsFromInt (tabs);
+			sb.Append(indent);
 			
-			xts.Append('<');
-			xts.Append (name);
+			sb.Append('<');
+			sb.Append (name);
 			foreach (XMLAttribute xa in attributes)
 			{
-				xts.Append (' ');
-				xts.Append (xa.ToString());
+				sb.Append (' ');
+				sb.Append (xa.ToString());
 			}
-			xts.Append ('>');
-			xts.Append (content);
+			sb.Append ('>');
+			sb.Append (content);
 			
 			
 			if (insideTags.Count > 0)
 			{
-				xts.Append ("\r\n");
+				sb.Append ("\r\n");
 				foreach (XMLTag xtx in insideTags)
-					xts.Append ( xtx.ToString(tabs + 1));
+					sb.Append ( xtx.ToString(tabs + 1));
 
-				xts.Append(tfi);
+				sb.Append(indent);
 			}
 			
-			xts.Append ('<');
-			xts.Append ('/');
-			xts.Append (name);
-			xts.Append ('>');
-			xts.Append ("\r\n");
+			sb.Append ('<');
+			sb.Append ('/');
+			sb.Append (name);
+			sb.Append ('>');
+			sb.Append ("\r\n");
 			
-			return xts.ToString ();
+			return sb.ToString ();
 		}
 
 		protected string tabsFromInt(int t)
@@ -469,8 +469,8 @@ namespace XMLParse
 
 			t2.isSorted = this.isSorted;
 				
-			foreach (XMLAttribute kx in this.attributes)
-				t2.attributes.Add(kx.copy());
+			foreach (XMLAttribute xa in this.attributes)
+				t2.attributes.Add(xa.copy());
 
 			foreach (XMLTag t3 in this.insideTags)
 				t2.insert(t3.copy());
@@ -492,10 +492,10 @@ namespace XMLParse
 		/// <param name="sortInside">If set to <c>true</c> the inner tags are sorted.</param>
 		public static XMLTag parseAsXML(this string x, bool sortInside)
 		{
-			List<XMLTag> z = parseXmlList (x, sortInside);
-			if (z == null) return null;
-			if (z.Count == 1) return z[0];
-			else return new XMLTag("string") { insideTags = z };
+			List<XMLTag> tags = parseXmlList (x, sortInside);
+			if (tags == null) return null;
+			if (tags.Count == 1) return tags[0];
+			else return new XMLTag("string") { insideTags = tags };
 		}
 
 		public static XMLTag parseAsXML(this string x)
@@ -574,10 +574,10 @@ namespace XMLParse
 		/// </summary>
 		public static XMLTag parseXmlResourceTag (string filePath, bool sortInside)
 		{
-			var x = parseXmlResource (filePath, sortInside);
-			if (x == null) return null;
-			if (x.Count == 1) return x[0];
-			return new XMLTag(filePath.Substring(filePath.LastIndexOf('/')+1)){ isSorted = sortInside, insideTags = x };
+			var tags = parseXmlResource (filePath, sortInside);
+			if (tags == null) return null;
+			if (tags.Count == 1) return tags[0];
+			return new XMLTag(filePath.Substring(filePath.LastIndexOf('/')+1)){ isSorted = sortInside, insideTags = tags };
 		}
 		
 		public static XMLTag parseXmlResourceTag (string filePath) { return parseXmlResourceTag (filePath, false); }
@@ -593,18 +593,18 @@ namespace XMLParse
 
 		private static XMLTag parseTag (ref TinyXmlReader reader, bool sortInside)
 		{
-			XMLTag theFirstTag = new XMLTag(reader.tagName, reader.content, reader.attributes, sortInside);
+			XMLTag tag = new XMLTag(reader.tagName, reader.content, reader.attributes, sortInside);
 			
-			string sd = reader.tagName;
-			while (reader.Read(sd))
+			string endingTag = reader.tagName;
+			while (reader.Read(endingTag))
 			{
 				if (reader.isOpeningTag)
-					theFirstTag.insert( parseTag (ref reader, sortInside) );
+					tag.insert( parseTag (ref reader, sortInside) );
 				else if (reader.isShortTag)
-					theFirstTag.insert( parseShortTag(ref reader, sortInside) );
+					tag.insert( parseShortTag(ref reader, sortInside) );
 			}
 			
-			return theFirstTag;
+			return tag;
 		}
 
 		private static XMLTag parseShortTag(ref TinyXmlReader reader, bool sortInside)

@@ -46,12 +46,12 @@ namespace XMLParse
 		
 		public override bool Equals (object obj)
 		{
-			return obj is XMLAttribute && CompareTo(obj)==0? true : false;
+			return obj is XMLAttribute && CompareTo(obj)==0;
 		}
 		
 		public bool Equals(XMLAttribute other)
 		{
-			return !ReferenceEquals(other, null) && CompareTo(other) == 0 ? true : false;
+			return !ReferenceEquals(other, null) && CompareTo(other) == 0;
 		}
 		
 		public static bool operator == (XMLAttribute a, XMLAttribute b)

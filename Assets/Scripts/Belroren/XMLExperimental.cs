@@ -34,11 +34,11 @@ namespace ExperimentalXML
 				{
 					string rVal = t.attributeValue("repeat-value");
 					bool replace = !string.IsNullOrEmpty(rVal);
-					bool parX = t.IsParentEmpty;
+					bool noParent = t.IsParentEmpty;
 					while (c-- > 0)
 					{
 						// repeat the tag by <repeat-count> times, using parent = null, (since it's value may be used for evaluations)
-						string x = c.ToString();
+						string countText = c.ToString();
 						foreach (XMLTag t2 in t.insideTags)
 						{
 							XMLTag cp = t2.copy();
@@ -48,16 +48,16 @@ namespace ExperimentalXML
 								for (int i = 0; i < atVals.Count; i++)
 								{
 									if (atVals[i] != null && atVals[i].IndexOf( rVal ) >= 0)
-										cp.attributes[i].value = cp.attributes[i].value.Replace( rVal, x );
+										cp.attributes[i].value = cp.attributes[i].value.Replace( rVal, countText );
 								}
 							}
-							if (parX)
+							if (noParent)
 								cp.parent = null;
 							else
 								t.parent.insert( cp );
 						}
 					}
-					if (!parX)
+					if (!noParent)
 						t.parent.insideTags.Remove(t); // destroy the <template-repeat> tag, we have no need for it anymore unless it has no parent.
 				}
 			}
@@ -67,25 +67,25 @@ namespace ExperimentalXML
 		/// Evaluate the <template> tags
 		public static void evaluateTemplates( this XMLTag xt )
 		{
-			List<XMLTag> res = xt.allInside(templateName, true); // get a list of all 'template' tags.
-			foreach (XMLTag xt2 in res) // grab each one in turn.
+			List<XMLTag> templates = xt.allInside(templateName, true); // get a list of all 'template' tags.
+			foreach (XMLTag template in templates) // grab each one in turn.
 			{
-				string name = xt2.attributeValue("name"); // get the name of the template - must be attribute because the name could be templateName.
+				string name = template.attributeValue("name"); // get the name of the template - must be attribute because the name could be templateName.
 				if (name != null)
 				{
-					List<XMLTag> res2 = xt.allInside(name, true);
-					foreach (XMLTag xt3 in res2) // for all instances of that inner tag (i.e. the original xt)
+					List<XMLTag> instances = xt.allInside(name, true);
+					foreach (XMLTag instance in instances) // for all instances of that inner tag (i.e. the original xt)
 					{
-						if (!xt3.IsParentEmpty)
+						if (!instance.IsParentEmpty)
 						{
-							foreach (XMLTag inner in xt2.insideTags)
-								xt3.parent.insert( inner.copy() ); // copy all the inner tags of the template and place them inside the original xt parent.
-							xt3.parent.insideTags.Remove( xt3 );
+							foreach (XMLTag inner in template.insideTags)
+								instance.parent.insert( inner.copy() ); // copy all the inner tags of the template and place them inside the original xt parent.
+							instance.parent.insideTags.Remove( instance );
 						}
 					}
 
-					if (!xt2.IsParentEmpty) // only do it for templates that have a parent
-						xt2.parent.insideTags.Remove( xt2 ); // destroy the template tag.
+					if (!template.IsParentEmpty) // only do it for templates that have a parent
+						template.parent.insideTags.Remove( template ); // destroy the template tag.
 				}
 			}
 		}
