@@ -92,7 +92,7 @@ public class ScreenMosaics : ScreenGame
 
 	[HideInInspector]
 	public static ScreenMosaics Self;
-	public static Queue<FlyingTokenTrail> FTTArray;						//	Список всплывающей оценки количества собранных бонусов
+	public static Queue<FlyingTokenTrail> TokenTrails;						//	Список всплывающей оценки количества собранных бонусов
 
 	private float CellsStartX = -3.97f;									//	Стартовое смещение матрицы по X
 	private float CellsStartY = 2.12f;	
@@ -146,8 +146,8 @@ public class ScreenMosaics : ScreenGame
 
 		InitPanel ();
 
-		FTTArray = new Queue<FlyingTokenTrail> ();
-		FTTArray.Enqueue (TokenTrail);
+		TokenTrails = new Queue<FlyingTokenTrail> ();
+		TokenTrails.Enqueue (TokenTrail);
 
 		FMessages.Enqueue (MessageFlying);
 
@@ -170,7 +170,7 @@ public class ScreenMosaics : ScreenGame
 		int segs_h = Reg.Matrix_X / 5;
 		int segs_v = Reg.Matrix_Y / 5;
 		for (int i = 0; i < 2; i++) {
-			Markers[i].gameObject.GetComponent<SpriteRenderer> ().color = Color.clear;
+			Markers[i].color = Color.clear;
 		}
 		Popup = GameObject.Find ("Popup");
 
@@ -208,9 +208,9 @@ public class ScreenMosaics : ScreenGame
 
 		ShowMosaics ();
 
-		var iLvl = Reg.LevelCurrent < 3 ? Reg.LevelCurrent - 1 : -1;
-		if (iLvl >= 0)
-			StartCoroutine (ShowHelp (iLvl, 0.75f));
+		var helpPage = Reg.LevelCurrent < 3 ? Reg.LevelCurrent - 1 : -1;
+		if (helpPage >= 0)
+			StartCoroutine (ShowHelp (helpPage, 0.75f));
 
 		Interactive = true;
 
@@ -276,26 +276,26 @@ public class ScreenMosaics : ScreenGame
 		ColorBacks.Add (FrameParts [1]);
 
 		for (int i = 0; i < _segs_h; i++) {
-			SpriteRenderer go2 = Instantiate(FrameParts[6], FrameParts[6].transform.parent);
-			go2.transform.localPosition = new Vector2((i+1) * 5 * CellSize,0);
+			SpriteRenderer tick = Instantiate(FrameParts[6], FrameParts[6].transform.parent);
+			tick.transform.localPosition = new Vector2((i+1) * 5 * CellSize,0);
 			if (i != _segs_h-1) {
-				SpriteRenderer go3 = i == 0 ? FrameParts [4] : Instantiate (FrameParts [4], FrameParts [4].transform.parent);
-				go3.transform.localPosition = go2.transform.localPosition;
-				go3.transform.localScale = new Vector3 (_segs_v * 5, 1f);
-				SpriteRenderer go4 = Instantiate (FrameParts [2], FrameParts [0].transform.parent);
-				go4.transform.localPosition = go2.transform.localPosition;
+				SpriteRenderer line = i == 0 ? FrameParts [4] : Instantiate (FrameParts [4], FrameParts [4].transform.parent);
+				line.transform.localPosition = tick.transform.localPosition;
+				line.transform.localScale = new Vector3 (_segs_v * 5, 1f);
+				SpriteRenderer separator = Instantiate (FrameParts [2], FrameParts [0].transform.parent);
+				separator.transform.localPosition = tick.transform.localPosition;
 			}
 		}
 
 		for (int j = 0; j < _segs_v; j++) {
-			SpriteRenderer go2 = Instantiate (FrameParts [7], FrameParts [7].transform.parent);
-			go2.transform.localPosition = new Vector2(0, -(j+1) *CellSize*5);
+			SpriteRenderer tick = Instantiate (FrameParts [7], FrameParts [7].transform.parent);
+			tick.transform.localPosition = new Vector2(0, -(j+1) *CellSize*5);
 			if (j != _segs_v-1) {
-				SpriteRenderer go3 = j == 0 ? FrameParts [5] : Instantiate (FrameParts [5], FrameParts [5].transform.parent);
-				go3.transform.localPosition = go2.transform.localPosition;
-				go3.transform.localScale = new Vector3 (_segs_h*5, 1f);
-				SpriteRenderer go4 = Instantiate (FrameParts [3], FrameParts [3].transform.parent);
-				go4.transform.localPosition = go2.transform.localPosition - new Vector3(0,2);
+				SpriteRenderer line = j == 0 ? FrameParts [5] : Instantiate (FrameParts [5], FrameParts [5].transform.parent);
+				line.transform.localPosition = tick.transform.localPosition;
+				line.transform.localScale = new Vector3 (_segs_h*5, 1f);
+				SpriteRenderer separator = Instantiate (FrameParts [3], FrameParts [3].transform.parent);
+				separator.transform.localPosition = tick.transform.localPosition - new Vector3(0,2);
 			}
 		}
 	}
@@ -309,50 +309,50 @@ public class ScreenMosaics : ScreenGame
 		}
 		MarkersTransform [0].localScale = new Vector3 (1, _h,1);
 		MarkersTransform[1].localScale = new Vector3(_h, 1,1);
-		MarkersTransform[2].localScale = new Vector3(1, (float)Reg.Matrix_Y, 1);
-		MarkersTransform[3].localScale = new Vector3((float)Reg.Matrix_X, 1, 1);
+		MarkersTransform[2].localScale = new Vector3(1, Reg.Matrix_Y, 1);
+		MarkersTransform[3].localScale = new Vector3(Reg.Matrix_X, 1, 1);
 	}
 
 	private void CreateRewards(){
-		int[] rmax = new int[6]
+		int[] intervals = new int[6]
 		{
 			19,5,16,22,28,34
 		};
 
-		int[] r = new int[6];
-		for (int i = 0; i < r.Length; i++)
-			r [i] = rmax [i] / 2;
+		int[] nextAt = new int[6];
+		for (int i = 0; i < nextAt.Length; i++)
+			nextAt [i] = intervals [i] / 2;
 
 		Rewards = new int[Reg.Matrix_X * Reg.Matrix_Y];
 		for (int i = 0; i < Rewards.Length; i++) {
 			Rewards [i] = 0;
-			if (i >= r [1]) {
-				r [1] = rmax [1] + i;
+			if (i >= nextAt [1]) {
+				nextAt [1] = intervals [1] + i;
 				Rewards [i] = 5;
 				continue;
 			}
-			if (i >= r [5]) {
-				r [5] = rmax [5] + MyRandom (2) + i;
+			if (i >= nextAt [5]) {
+				nextAt [5] = intervals [5] + MyRandom (2) + i;
 				Rewards [i] = 1;
 				continue;
 			}
-			if (i >= r [4]) {
-				r [4] = rmax [4] + MyRandom (2) + i;
+			if (i >= nextAt [4]) {
+				nextAt [4] = intervals [4] + MyRandom (2) + i;
 				Rewards [i] = 2;
 				continue;
 			}
-			if (i >= r [3]) {
-				r [3] = rmax [3] + MyRandom (2) + i;
+			if (i >= nextAt [3]) {
+				nextAt [3] = intervals [3] + MyRandom (2) + i;
 				Rewards [i] = 3;
 				continue;
 			}
-			if (i >= r [2]) {
-				r [2] = rmax [2] + i;
+			if (i >= nextAt [2]) {
+				nextAt [2] = intervals [2] + i;
 				Rewards [i] = 4;
 				continue;
 			}
-			if (i >= r [0]) {
-				r [0] = rmax [0] + MyRandom (2) + i;
+			if (i >= nextAt [0]) {
+				nextAt [0] = intervals [0] + MyRandom (2) + i;
 				Rewards [i] = 6;
 				continue;
 			}
@@ -519,26 +519,26 @@ public class ScreenMosaics : ScreenGame
 			chain [i] = Instantiate(chain[0], chain[0].transform.parent);
 		}
 			
-		bool go = Reg.Rand (2) == 0;
-		bool go_next = true;
-		while (go_next) {
-			go_next = false;
-			if (go) {
-				int idx = Reg.Rand (DigitsCols.Length);
-				int idy = Reg.Rand (GetDigitsCol(idx).Count);
-				if (DigitsCols [idx].Length == 0 || DigitsCols [idx] [idy] == null) {
-					go_next = true;
+		bool inCols = Reg.Rand (2) == 0;
+		bool retry = true;
+		while (retry) {
+			retry = false;
+			if (inCols) {
+				int line = Reg.Rand (DigitsCols.Length);
+				int digitIndex = Reg.Rand (GetDigitsCol(line).Count);
+				if (DigitsCols [line].Length == 0 || DigitsCols [line] [digitIndex] == null) {
+					retry = true;
 				} else {
-					SetQuestion (DigitsCols [idx] [idy]);
+					SetQuestion (DigitsCols [line] [digitIndex]);
 				}
 					
 			} else {
-				int idx = Reg.Rand (DigitsRows.Length);
-				int idy = Reg.Rand (GetDigitsRow(idx).Count);
-				if (DigitsRows [idx].Length == 0 || DigitsRows [idx] [idy] == null) {
-					go_next = true;
+				int line = Reg.Rand (DigitsRows.Length);
+				int digitIndex = Reg.Rand (GetDigitsRow(line).Count);
+				if (DigitsRows [line].Length == 0 || DigitsRows [line] [digitIndex] == null) {
+					retry = true;
 				} else {
-					SetQuestion (DigitsRows [idx] [idy]);
+					SetQuestion (DigitsRows [line] [digitIndex]);
 				}
 			}
 		}
@@ -758,26 +758,26 @@ public class ScreenMosaics : ScreenGame
 	private bool StrikeDigitsAndCheckCompleteCol(int _col){
 		var countsRight = new List<Vector3> ();
 		int currCount = 0;
-		int mistakes = 0;
+		int opened = 0;
 		bool completed = true;
 		for (int y = Reg.Matrix_Y - 1; y > 0; y--) {
 			currCount++;
 			if (Cells [_col, y].IsOpened) {
-				mistakes++;
+				opened++;
 			}
 			if (Cells [_col, y].ColorId != Cells [_col, y - 1].ColorId) {
 				if (Cells [_col, y].ColorId != 0) {
-					countsRight.Add (new Vector3 (Cells [_col, y].ColorId, currCount, mistakes));
+					countsRight.Add (new Vector3 (Cells [_col, y].ColorId, currCount, opened));
 				}
-				currCount = mistakes = 0;
+				currCount = opened = 0;
 			}
 		}
 		if (Cells [_col, 0].ColorId != 0) {
 			currCount++;
 			if (Cells [_col, 0].IsOpened) {
-				mistakes++;
+				opened++;
 			}
-			countsRight.Add (new Vector3 (Cells [_col, 0].ColorId, currCount, mistakes));
+			countsRight.Add (new Vector3 (Cells [_col, 0].ColorId, currCount, opened));
 		}
 
 		for (int i = 0; i < countsRight.Count; i++) {
@@ -803,26 +803,26 @@ public class ScreenMosaics : ScreenGame
 	private bool StrikeDigitsAndCheckCompleteRow(int _row){
 		var countsRight = new List<Vector3> ();
 		int currCount = 0;
-		int mistakes = 0;
+		int opened = 0;
 		bool completed = true;
 		for (int x = Reg.Matrix_X - 1; x > 0; x--) {
 			currCount++;
 			if (Cells [x, _row].IsOpened) {
-				mistakes++;
+				opened++;
 			}
 			if (Cells [x, _row].ColorId != Cells [x - 1, _row].ColorId) {
 				if (Cells [x, _row].ColorId != 0) {
-					countsRight.Add (new Vector3 (Cells [x, _row].ColorId, currCount, mistakes));
+					countsRight.Add (new Vector3 (Cells [x, _row].ColorId, currCount, opened));
 				}
-				currCount = mistakes = 0;
+				currCount = opened = 0;
 			}
 		}
 		if (Cells [0, _row].ColorId != 0) {
 			currCount++;
 			if (Cells [0, _row].IsOpened) {
-				mistakes++;
+				opened++;
 			}
-			countsRight.Add (new Vector3 (Cells [0, _row].ColorId, currCount, mistakes));
+			countsRight.Add (new Vector3 (Cells [0, _row].ColorId, currCount, opened));
 		}
 
 		for (int i = 0; i < countsRight.Count; i++) {
@@ -883,7 +883,7 @@ public class ScreenMosaics : ScreenGame
 
 	private void SetChainPos(int _id, float _x, float _y){
 		chain[_id].GetComponent<SpriteRenderer>().sprite = chainDigit[_id+1];
-		chain [_id].GetComponent<SpriteRenderer> ().transform.position = new Vector3 (CellsOffX + CellSize * _x, CellsOffY - CellSize * _y, 1);
+		chain [_id].transform.position = new Vector3 (CellsOffX + CellSize * _x, CellsOffY - CellSize * _y, 1);
 	}
 
 	public int ColorsCount{
@@ -996,9 +996,9 @@ public class ScreenMosaics : ScreenGame
 	}
 
 	private void FlyTokenTrail(Vector2 _src, GameObject _dest, int _sprite_id, System.Action _action){
-		if (FTTArray == null || FTTArray.Count == 0)
-			FTTArray.Enqueue (Instantiate (TokenTrail, TokenTrail.transform.parent));
-		FTTArray.Dequeue ().Go (_src, _dest, _sprite_id, _action);
+		if (TokenTrails == null || TokenTrails.Count == 0)
+			TokenTrails.Enqueue (Instantiate (TokenTrail, TokenTrail.transform.parent));
+		TokenTrails.Dequeue ().Go (_src, _dest, _sprite_id, _action);
 	}
 
 	private void AddToken(Vector2 _pos, int _type){
@@ -1106,9 +1106,9 @@ public class ScreenMosaics : ScreenGame
 
 		print(Reg.Upgrades[3]+1);
 		for (int i = 0; i < Reg.Upgrades[3]+1; i++) {
-			int num = i == 0 ? 0 : Random.Range (0, Points.Count);
-			var point = Points [num];
-			Points.RemoveAt(num);
+			int index = i == 0 ? 0 : Random.Range (0, Points.Count);
+			var point = Points [index];
+			Points.RemoveAt(index);
 			Animator anim = Instantiate(Resources.Load <Animator> ("AnimFlash"), transform);
 			anim.GetComponent<SpriteRenderer> ().color = ColorsFlash [i];
 			anim.transform.position = new Vector2 (Cells[point.x, point.y].position.x, 3);
@@ -1125,7 +1125,7 @@ public class ScreenMosaics : ScreenGame
 
 	private void BuffHammerSelect(){
 		BonusHammer = true;
-		Reg.SetCursor (Reg.SystemCursor, 2);
+		Reg.SetCursor (Reg.SystemCursor, (int)Reg.CursorTypes.Hammer);
 		ShowPopup (Loc.GetString ("BONUS_HAMMER"));
 	}
 
@@ -1160,7 +1160,7 @@ public class ScreenMosaics : ScreenGame
 
 	private void BuffLightSelect(){
 		BonusLight = true;
-		Reg.SetCursor (Reg.SystemCursor, 3);
+		Reg.SetCursor (Reg.SystemCursor, (int)Reg.CursorTypes.Area);
 		ShowPopup (Loc.GetString ("BONUS_AREA"));
 		BuffLight.Self.StartEx ();
 	}
@@ -1263,12 +1263,12 @@ public class ScreenMosaics : ScreenGame
 		HidePopup ();
 		BuffLight.Self.Stop ();
 		BonusHammer = BonusLight = false;
-		Reg.SetCursor (Reg.SystemCursor, MouseNormal ? 0 : 1);
+		Reg.SetCursor (Reg.SystemCursor, MouseNormal ? (int)Reg.CursorTypes.Normal : (int)Reg.CursorTypes.Cross);
 	}
 
 	public void MouseSwitch(){
 		MouseNormal = !MouseNormal;
-		Reg.SetCursor (Reg.SystemCursor, MouseNormal ? 0 : 1);
+		Reg.SetCursor (Reg.SystemCursor, MouseNormal ? (int)Reg.CursorTypes.Normal : (int)Reg.CursorTypes.Cross);
 	}
 		
 	public override void Restart ()
@@ -1319,7 +1319,7 @@ public class ScreenMosaics : ScreenGame
 		Interactive = false;
 		LeanTween.cancelAll();
 
-		Reg.SetCursor (Reg.SystemCursor, 0);
+		Reg.SetCursor (Reg.SystemCursor, (int)Reg.CursorTypes.Normal);
 
 		if(!IsFin && !Reg.IsFree)
 			Reg.LevelCurrent = Reg.LevelMax;
@@ -1367,8 +1367,7 @@ public class ScreenMosaics : ScreenGame
 		if (Reg.IsFree)
 			return;
 
-		int _x = _stars;
-		if (_x > 0) {
+		if (_stars > 0) {
 			if (Reg.LevelMax <= Reg.LevelCurrent) {
 				Reg.LevelMax = Reg.LevelCurrent + 1;
 			} else {
@@ -1404,7 +1403,7 @@ public class ScreenMosaics : ScreenGame
 		}
 
 		HideCellsField ();
-		Reg.SetCursor (Reg.SystemCursor, 0);
+		Reg.SetCursor (Reg.SystemCursor, (int)Reg.CursorTypes.Normal);
 		Reg.SaveGame ();
 	}
 
@@ -1496,18 +1495,16 @@ public class ScreenMosaics : ScreenGame
 					if (!IsMarkersActive) {
 						SetMarkersActive (true);
 					}
-					var trans = MarkersTransform [0];
 					var pos = new Vector3 (CellsOffX + CellSize * (MousePoint.x - 0.5f), CellsOffY + 0.5f * CellSize, 1f);
 					MarkersTransform[2].position = pos;
-					trans.position = pos;
+					MarkersTransform[0].position = pos;
 
-					var trans2 = MarkersTransform [1];
 					pos = new Vector3 (
 						CellsOffX - 0.5f * CellSize,
 						CellsOffY - CellSize * (MousePoint.y - 0.5f), 1f
 					);
 					MarkersTransform[3].position = pos;
-					trans2.position = pos;
+					MarkersTransform[1].position = pos;
 					MarkersTransform [4].position = new Vector3 (
 						CellsOffX + CellSize * (MousePoint.x-0.5f),
 						CellsOffY - CellSize * (MousePoint.y+0.5f), 1f

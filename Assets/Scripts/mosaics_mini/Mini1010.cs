@@ -105,15 +105,15 @@ public class Mini1010 : MonoBehaviour {
 					TweenId.Add(0);
 				}
 
-				Mini1010Cell cell = Instantiate(originalCell, transform) as Mini1010Cell;
+				Mini1010Cell cell = Instantiate(originalCell, transform);
 				cell.gameObject.SetActive(true);
 				cell.SetSprite(matrix[i,j]);
 				cell.transform.localPosition = new Vector3(v.x, v.y, -0.05f);
 				cell.transform.parent = blocksList[ colorList.IndexOf(matrix[i,j])].transform;
 				cell.name = "Cell " +v.x +" " +v.y;
 
-				GameObject n = Instantiate(nestCell, transform) as GameObject;
-				n.gameObject.SetActive(true);
+				GameObject n = Instantiate(nestCell, transform);
+				n.SetActive(true);
 				n.GetComponent<SpriteRenderer>().sprite = ScreenMosaics.Self.imagesCells[0];
 				n.transform.localPosition = new Vector3(v.x, v.y, -0.01f);
 				n.transform.parent = nest.transform;
@@ -176,20 +176,20 @@ public class Mini1010 : MonoBehaviour {
 	private void BlockCentering(GameObject _block) {
 		Mini1010Cell[] cells = _block.GetComponentsInChildren<Mini1010Cell>(true);
 
-		Vector3 min = new Vector2(-100, -100);
-		Vector3 max = new Vector2(100, 100);
+		Vector3 max = new Vector2(-100, -100);
+		Vector3 min = new Vector2(100, 100);
 		Vector3 v;
 
 		for (int i = 0; i<cells.Length; ++i) {
 			v = cells[i].transform.localPosition;
-			if (v.x < max.x)
-				max.x = v.x;
-			if (v.x > min.x)
+			if (v.x < min.x)
 				min.x = v.x;
-			if (v.y < max.y)
-				max.y = v.y;
-			if (v.y > min.y)
+			if (v.x > max.x)
+				max.x = v.x;
+			if (v.y < min.y)
 				min.y = v.y;
+			if (v.y > max.y)
+				max.y = v.y;
 		}
 		v = new Vector3((min.x+max.x)*0.5f, (min.y+max.y)*0.5f);
 		for (int i = 0; i<cells.Length; ++i) {
@@ -256,12 +256,12 @@ public class Mini1010 : MonoBehaviour {
 		GameObject _block = blockActive;
 		Mini1010Cell[] cells = _block.GetComponentsInChildren<Mini1010Cell>(true);
 
-		Vector3 cellb = cells[0].CheckOverlaps();
-		bool good = cellb==new Vector3(123,456) ? false : true;
+		Vector3 shift = cells[0].CheckOverlaps();
+		bool good = shift != new Vector3(123,456);
 
 		if (good) {
 			for (int i = 1; i<cells.Length; ++i) {
-				if (cellb != cells[i].CheckOverlaps())
+				if (shift != cells[i].CheckOverlaps())
 					good=false;
 			}
 		}
@@ -269,7 +269,7 @@ public class Mini1010 : MonoBehaviour {
 		if (good) {
 			blocksNested.Add(_block);
 
-			Tween.move(_block, _block.transform.position+cellb,0.5f*Vector3.Distance(Vector3.zero, cellb), 0f, LeanTweenType.easeInOutSine, null, ()=> {
+			Tween.move(_block, _block.transform.position+shift,0.5f*Vector3.Distance(Vector3.zero, shift), 0f, LeanTweenType.easeInOutSine, null, ()=> {
 				LandingInNest(_block);
 			});
 		}

@@ -8,13 +8,13 @@ public class Mini1010Cell : MonoBehaviour {
 
 	private BoxCollider2D[] overlaps;
 	private ContactFilter2D cfilter;
-	private BoxCollider2D polygon;
+	private BoxCollider2D box;
 
 
 	private void Start() {
 		overlaps = new BoxCollider2D[20];
 		cfilter = new ContactFilter2D();
-		polygon = GetComponent<BoxCollider2D>();
+		box = GetComponent<BoxCollider2D>();
 	}
 
 	public void SetSprite(int _color_id) {
@@ -34,7 +34,7 @@ public class Mini1010Cell : MonoBehaviour {
 		cfilter.maxDepth = transform.position.z;
 
 #pragma warning disable CS0618 // Тип или член устарел
-		polygon.OverlapCollider(cfilter, overlaps);
+		box.OverlapCollider(cfilter, overlaps);
 #pragma warning restore CS0618 // Тип или член устарел
 
 		foreach (BoxCollider2D n in overlaps) {
@@ -56,7 +56,7 @@ public class Mini1010Cell : MonoBehaviour {
 		cfilter.maxDepth = transform.position.z;
 
 #pragma warning disable CS0618 // Тип или член устарел
-		polygon.OverlapCollider(cfilter, overlaps);
+		box.OverlapCollider(cfilter, overlaps);
 #pragma warning restore CS0618 // Тип или член устарел
 
 		foreach (BoxCollider2D n in overlaps) {

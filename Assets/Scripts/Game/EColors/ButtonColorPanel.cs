@@ -22,15 +22,15 @@ public class ButtonColorPanel : MonoBehaviour
         Buttons[0].Select(true);
     }
 
-    public void SetColor(int _color_id)
+    public void SetColor(int _index)
     {
-        if (_color_id < Config.SceneColors.Count)
+        if (_index < Config.SceneColors.Count)
         {
-            ScreenMosaics.Self.SetColor(Config.SceneColors[_color_id]);
+            ScreenMosaics.Self.SetColor(Config.SceneColors[_index]);
 
             for (int i = 0; i < Buttons.Length; i++)
             {
-                Buttons[i].Select(i == _color_id);
+                Buttons[i].Select(i == _index);
             }
         }
     }

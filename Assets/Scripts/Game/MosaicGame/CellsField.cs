@@ -5,8 +5,8 @@ public class CellsField : MonoBehaviour
     [SerializeField]
     private SpriteRenderer field;
 
-    private int width; // px spirit полная ширина
-    private int CellSize; // px spirit ширина ячейки
+    private int width; // px sprite полная ширина
+    private int CellSize; // px sprite ширина ячейки
     
     [HideInInspector]
     public static CellsField Self;

@@ -82,13 +82,13 @@ public class MistakeCounter : MonoBehaviour
         GameObject go = Mistakes[MistakeCount].gameObject;
         Vector3 scale = new Vector3(Scales[MistakeMax - 4].x, Scales[MistakeMax - 4].y * 0.5f, Scales[MistakeMax - 4].z);
         Vector3 pos = Mistakes[MistakeCount].transform.position;
-        float l = 0.15f;
+        float step = 0.15f;
 
-        Tween.scale(go, scale, l, 0, LeanTweenType.linear, LeanTweenType.once);
-        Tween.move(go, pos - new Vector3(0, 0.2f), l, 0, LeanTweenType.linear, null);
-        Tween.scale(go, Scales[MistakeMax - 4], l, 0, LeanTweenType.linear, LeanTweenType.once).setDelay(l);
-        Tween.move(go, pos + new Vector3(0, 1), l, 0, LeanTweenType.linear, null).setDelay(l).setOnComplete(delegate() { go.transform.position = new Vector3(10, 0); });
-        Tween.alphaBrute(go, 1, 0, l/2, 0, LeanTweenType.linear, LeanTweenType.once).setDelay(l);
+        Tween.scale(go, scale, step, 0, LeanTweenType.linear, LeanTweenType.once);
+        Tween.move(go, pos - new Vector3(0, 0.2f), step, 0, LeanTweenType.linear, null);
+        Tween.scale(go, Scales[MistakeMax - 4], step, 0, LeanTweenType.linear, LeanTweenType.once).setDelay(step);
+        Tween.move(go, pos + new Vector3(0, 1), step, 0, LeanTweenType.linear, null).setDelay(step).setOnComplete(delegate() { go.transform.position = new Vector3(10, 0); });
+        Tween.alphaBrute(go, 1, 0, step/2, 0, LeanTweenType.linear, LeanTweenType.once).setDelay(step);
     }
 
     private void SendGameOver()

@@ -26,10 +26,6 @@ public class FlyingTokenTrail : MonoBehaviour {
 	{
         ps = GetComponentsInChildren<ParticleSystem>();
         sprite = GetComponentInChildren<SpriteRenderer>();
-        if (!GetComponent<Transform>())
-		{
-            Transform _ = GetComponent<Transform>();
-		}
    		
 	}
 
@@ -97,7 +93,7 @@ public class FlyingTokenTrail : MonoBehaviour {
         OnFinish = null;
         Tween.scale(sprite.gameObject, Vector3.zero, 0.25f, 0f, LeanTweenType.linear, LeanTweenType.once, null, () => {
             gameObject.SetActive(false);
-                (PaintManager.Self != null ? PaintManager.Self.Tokens : ScreenMosaics.FTTArray).Enqueue(this);
+                (PaintManager.Self != null ? PaintManager.Self.Tokens : ScreenMosaics.TokenTrails).Enqueue(this);
         });
     }
 

@@ -50,11 +50,11 @@ public class Cell : MonoBehaviour
     }
 
     //Установка параметров ячейки
-    public void SetCell(int _x, int _y, int _c)
+    public void SetCell(int _x, int _y, int _color_id)
     {
         x = _x;
         y = _y;
-        ColorId = _c;
+        ColorId = _color_id;
     }
 
     public int OpenCell(int _color_id, bool _is_left, bool _is_bonus = false)

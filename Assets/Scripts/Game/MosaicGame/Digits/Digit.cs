@@ -108,7 +108,7 @@ public class Digit : MonoBehaviour
         {
             RunMG = gameObject.AddComponent<ButtonRunMG>();
             digit.sprite = _sprite;
-            digit.color = new Color(1f, 1f, 1f, 1f);
+            digit.color = Color.white;
             DA = _da;
             RunMG.onComplete = RemoveQuestion;
         }

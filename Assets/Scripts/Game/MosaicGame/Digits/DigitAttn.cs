@@ -3,12 +3,12 @@ using UnityEngine;
 public class DigitAttn : MonoBehaviour
 {
     public SpriteRenderer Sprite;
-    private Transform Tform;
+    private Transform OriginalParent;
 
     void Start()
     {
         Sprite = GetComponentInChildren<SpriteRenderer>();
-        Tform = transform.parent;
+        OriginalParent = transform.parent;
     }
 
     public void Show(bool _show)
@@ -26,7 +26,7 @@ public class DigitAttn : MonoBehaviour
 
     public void Disable()
     {
-        transform.parent = Tform;
+        transform.parent = OriginalParent;
         gameObject.SetActive(false);
     }
 }
