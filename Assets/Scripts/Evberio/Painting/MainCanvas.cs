@@ -13,7 +13,7 @@ namespace Evberio.Painting
         [SerializeField]
         bool Static;
         List<AreaData> Areas;
-        List<AreaData> Ars;
+        List<AreaData> AreasLeft;
         SpriteRenderer Sprite;
 
         byte[] DataColors;
@@ -90,26 +90,25 @@ namespace Evberio.Painting
             Sprite.sprite.texture.LoadImage(DataLines);
 
 
-            Ars = Areas.GetRange(0, Areas.Count);
+            AreasLeft = Areas.GetRange(0, Areas.Count);
             InvokeRepeating("FillAreas", T, T);
         }
 
         void FillAreas()
         {
-            int num;
-            num = Reg.Rand(Ars.Count);
+            int index = Reg.Rand(AreasLeft.Count);
             {
                 AreaData a;
-                a = Ars[num];
+                a = AreasLeft[index];
 
-                Ars.Remove(a);
+                AreasLeft.Remove(a);
 
                 FillArea(a.id, a.x, a.y, a.width, a.height, a.color, true);
 
 
             }
 
-            if (Ars.Count == 0)
+            if (AreasLeft.Count == 0)
             {
                 CancelInvoke();
                 TweenId = Tween.delay(4 + Reg.Rand(3), StartFill).id;
@@ -134,7 +133,7 @@ namespace Evberio.Painting
 
                     int py, pxy;
                     py = i - y;
-                    pxy = py * (int)w + px;
+                    pxy = py * w + px;
 
                     if (PixelsColor[pi] == col)
                     {

@@ -56,7 +56,7 @@ namespace Evberio.Painting {
 		private List<Point> AreaPoints;
 		private List<Point> EdgePoints;
 
-		private Point[] points = {
+		private Point[] neighbours = {
 			new Point (-1, 0),
 			new Point (1, 0),
 			new Point (0, -1),
@@ -179,8 +179,7 @@ namespace Evberio.Painting {
 		}
 
 		public int GetAreaClickedManual (int _x, int _y) {
-			int _current_area_id = -1;
-			_current_area_id = GetAreaId (_x, _y) - 1;
+			int _current_area_id = GetAreaId (_x, _y) - 1;
 			if (_current_area_id >= 0) {
 				AreaData a = Areas[_current_area_id];
 				if (a.color != CurrentColor) {
@@ -194,17 +193,15 @@ namespace Evberio.Painting {
 		}
 
 		public Color GetAreaClickedColor (int _x, int _y) {
-			int _current_area_id = -1;
-			_current_area_id = GetAreaId (_x, _y) - 1;
+			int _current_area_id = GetAreaId (_x, _y) - 1;
 			if (_current_area_id >= 0) {
-				AreaData a = Areas[_current_area_id];
-				return a.color;
+				return Areas[_current_area_id].color;
 			}
 
 			return Color.clear;
 		}
 
-		public int PaintInArea (int _x, int _y) {
+		public int GetAreaToFill (int _x, int _y) {
 			int _current_area_id = -1;
 			if (CanFillArea (_x, _y)) {
 				_current_area_id = GetAreaId (_x, _y) - 1;
@@ -314,8 +311,8 @@ namespace Evberio.Painting {
 				for (int dy = y; dy <= y + h; dy++) {
 					int _i = dy * Xmax + dx;
 					Color32 p = PixelsData[_i];
-					int r = ((int)p.r) + ((int)p.g) * 255;
-					if (id == r) {
+					int pixelId = p.r + p.g * 255;
+					if (id == pixelId) {
 						Pixels[_i] = col;
 						DataIds[_i] = id;
 						_pixels++;
@@ -422,7 +419,7 @@ namespace Evberio.Painting {
 			
 			Sprite.sprite.texture.Apply ();
 
-			return (float)PixelsCount[_id] / (float)Areas[_id].pixels;
+			return (float)PixelsCount[_id] / Areas[_id].pixels;
 		}
 		
 		private AreaData GenerateAreaData (int _x, int _y, int _id) {
@@ -594,8 +591,7 @@ namespace Evberio.Painting {
 		}
 		
 		void AddBorder (int x, int y) {
-			Point border = new Point (x, y);
-			EdgePoints.Add (border);
+			EdgePoints.Add (new Point (x, y));
 		}
 
 		public Vector3 GetNumberPointSlow (int _num) {
@@ -609,7 +605,7 @@ namespace Evberio.Painting {
 					if (InAreaXY (_x, _y)) {
 						if (GetAreaId (_x, _y) == a.id) {
 							AreaPoints.Add (new Point (_x, _y));
-							foreach (Point p in points) {
+							foreach (Point p in neighbours) {
 								if (InAreaXY (_x + p.x, _y + p.y)) {
 									if (GetAreaId (_x + p.x, _y + p.y) != a.id) {
 										AddBorder (_x + p.x, _y + p.y);
@@ -718,10 +714,10 @@ namespace Evberio.Painting {
 				}
 			}
 			
-			int widthX = (_normalPoint.x + p2.x) / 2;
-			int widthY = (_normalPoint.y + p2.y) / 2;
+			int centerX = (_normalPoint.x + p2.x) / 2;
+			int centerY = (_normalPoint.y + p2.y) / 2;
 			int minDim = (max_dx > max_dy) ? max_dy : max_dx;
-			return new Vector3 (widthX, widthY, minDim / 2);
+			return new Vector3 (centerX, centerY, minDim / 2);
 		}
 	}
 }

@@ -34,7 +34,7 @@ namespace Evberio.Painting {
         public List<PaintButtonColor> ColorButtons;
 
         private Vector3 MousePos;
-        private Vector3 CanvasPos;
+        private Vector3 DragOffset;
         private bool IsDrag, IsDragWheel;
 		private bool IsDropper;
 		private Color Paintbrush;
@@ -93,7 +93,7 @@ namespace Evberio.Painting {
 				new Color(0.05f, 0.05f, 0.05f, 1f)
 			};
             //Playtime!
-            GetFilledAreas();
+            InitFilledAreas();
             LoadLevel();
             Tokens = new Queue<FlyingTokenTrail>();
             Tokens.Enqueue(TokenTrail);
@@ -141,7 +141,7 @@ namespace Evberio.Painting {
             }
 
         }
-        private void GetFilledAreas() {
+        private void InitFilledAreas() {
 			if (FilledAreas == null) {
 				FilledAreas = new List<ListInt>();
 				for (int i = 0; i < Reg.LevelsTotal; i++) {
@@ -281,12 +281,12 @@ namespace Evberio.Painting {
             if (mode < 1 || mode >= NumberColors.Length) {
                 mode = 1;
             }
-            Color tb = NumberColors[0];
-            Color nc = NumberColors[mode];
+            Color numberColor = NumberColors[0];
+            Color numberColorHi = NumberColors[mode];
             foreach (PaintButtonColor pb in ColorButtons) {
                 if (pb == _button) {
                     pb.Select(true);
-                    Canvas.SetCurrentColor(pb.GetColor(), tb, nc);
+                    Canvas.SetCurrentColor(pb.GetColor(), numberColor, numberColorHi);
                 } else {
                     pb.Select(false);
                 }
@@ -320,10 +320,10 @@ namespace Evberio.Painting {
 							Vector3 localpos = MousePos - Ray[0].collider.gameObject.transform.position;
 							int spX = XinSprite(localpos.x);
 							int spY = YinSprite(localpos.y);
-							int area = Canvas.PaintInArea(spX, spY);
+							int area = Canvas.GetAreaToFill(spX, spY);
 							if (area != -1) {
-								float performMark = Canvas.StampAreaBlock(area, spX, spY);
-								if (performMark > 0.975f) {
+								float paintedShare = Canvas.StampAreaBlock(area, spX, spY);
+								if (paintedShare > 0.975f) {
 									Canvas.FillArea(area);
 									AddAreaToFilled(area + 1);
 									CheckComplete();
@@ -402,10 +402,10 @@ namespace Evberio.Painting {
                 Canvas.transform.position += new Vector3(0f, -1f);
             }
             if (Input.GetMouseButtonDown(1)) {
-                CanvasPos = MousePos - Canvas.transform.position;
+                DragOffset = MousePos - Canvas.transform.position;
                 IsDrag = true;
             } else if (Input.GetMouseButtonDown(2)) {
-                CanvasPos = MousePos - Canvas.transform.position;
+                DragOffset = MousePos - Canvas.transform.position;
                 IsDragWheel = true;
             }
             if (Input.GetMouseButtonUp(1)) {
@@ -415,15 +415,14 @@ namespace Evberio.Painting {
             }
             //check drag
             if (IsDrag || IsDragWheel) {
-                Canvas.transform.position = new Vector3(MousePos.x - CanvasPos.x, MousePos.y - CanvasPos.y);
+                Canvas.transform.position = new Vector3(MousePos.x - DragOffset.x, MousePos.y - DragOffset.y);
             }
         }
         private void CanvasScroll() {
             float ws = Input.GetAxis("Mouse ScrollWheel");
             if (ws != 0) {
                 if (CursorInCanvasArea()) {
-                    float SCROLL_SPEED = Input.GetAxis("Mouse ScrollWheel") * 1.5f;
-                    Zoom(SCROLL_SPEED, 0);
+                    Zoom(Input.GetAxis("Mouse ScrollWheel") * 1.5f, 0);
                 } else {
                     foreach (var item in Ray) {
                         if (Ray.Length > 0 && item.collider.name == "Buttons") {
@@ -447,10 +446,10 @@ namespace Evberio.Painting {
             }
             //SetZoom
             if (_scroll != 0f) {
-                float mous = (_scroll > 0f) ? 1.005f : ((_scroll < 0f) ? 0.995f : 1f);
+                float overshoot = (_scroll > 0f) ? 1.005f : ((_scroll < 0f) ? 0.995f : 1f);
                 ZoomCurrent = transform.localScale.x * (1f + _scroll);
                 Tween.cancel(gameObject);
-                Tween.scale(gameObject, new Vector3(ZoomCurrent * mous, ZoomCurrent * mous, 1f), 0.07f, 0f, LeanTweenType.linear, LeanTweenType.once, null, null).setEaseInOutSine().setOnComplete(() => {
+                Tween.scale(gameObject, new Vector3(ZoomCurrent * overshoot, ZoomCurrent * overshoot, 1f), 0.07f, 0f, LeanTweenType.linear, LeanTweenType.once, null, null).setEaseInOutSine().setOnComplete(() => {
                     Tween.scale(gameObject, new Vector3(ZoomCurrent, ZoomCurrent, 1f), 0.14f, 0f, LeanTweenType.linear, LeanTweenType.once, null, null).setEaseInOutSine();
                 });
                 if (ZoomCurrent < ZoomMin) {
@@ -493,17 +492,15 @@ namespace Evberio.Painting {
                 mode = 1;
             }
             Color nc = NumberColors[mode];
-            Color temp;
             foreach (AreaData ad in Canvas.Areas) {
                 if (ad.color == Canvas.CurrentColor && !ad.filled) {
-                    temp = ad.number.color;
-                    ad.number.color = new Color(nc.r, nc.g, nc.b, temp.a);
+                    ad.number.color = new Color(nc.r, nc.g, nc.b, ad.number.color.a);
                 }
             }
         }
         private void PopupAreaNumber() {
             if (Ray.Length > 0 && Ray[0].collider.tag == "Painter") {
-                Vector3 localpos = (Vector3)MousePos - Ray[0].collider.gameObject.transform.position;
+                Vector3 localpos = MousePos - Ray[0].collider.gameObject.transform.position;
                 int spX = XinSprite(localpos.x);
                 int spY = YinSprite(localpos.y);
                 int area = Canvas.GetAreaIdAccurate(spX, spY) - 1;
@@ -530,10 +527,10 @@ namespace Evberio.Painting {
             }
         }
         private void SetProgressOnStart() {
-            int ca = 0, cca = 0, cp = 0, ccp = 0;
+            int colorDone = 0, colorAll = 0, pictureDone = 0, pictureAll = 0;
             Canvas.CurrentColor = Canvas.ColorList[0]; //quick Set for Progress
-            Canvas.FillColorsCounters(ref ca, ref cca, ref cp, ref ccp);
-            PaintUI.Self.SetProgress(ca, cca, cp, ccp);
+            Canvas.FillColorsCounters(ref colorDone, ref colorAll, ref pictureDone, ref pictureAll);
+            PaintUI.Self.SetProgress(colorDone, colorAll, pictureDone, pictureAll);
         }
         public void Hint() {
             AreaData ad = Canvas.GetAreaForHint();
@@ -555,10 +552,10 @@ namespace Evberio.Painting {
             IsBrushPainting = value;
         }
         private void CheckComplete() {
-            int ca = 0, cca = 0, cp = 0, ccp = 0;
-            Canvas.FillColorsCounters(ref ca, ref cca, ref cp, ref ccp);
-            PaintUI.Self.SetProgress(ca, cca, cp, ccp);
-            if (ca == cca) {
+            int colorDone = 0, colorAll = 0, pictureDone = 0, pictureAll = 0;
+            Canvas.FillColorsCounters(ref colorDone, ref colorAll, ref pictureDone, ref pictureAll);
+            PaintUI.Self.SetProgress(colorDone, colorAll, pictureDone, pictureAll);
+            if (colorDone == colorAll) {
                 int id = Canvas.ColorList.IndexOf(Canvas.CurrentColor);
                 if (id != -1) {
                     ColorButtons[id].SetComplete(true);
@@ -568,7 +565,7 @@ namespace Evberio.Painting {
 				SetPaintbrush(Canvas.CurrentColor);
                 Reg.PlaySound("snd_color_complete");
             }
-            if (cp == ccp) {
+            if (pictureDone == pictureAll) {
                 OpenSummary(false, true);
             }
 
@@ -615,16 +612,15 @@ namespace Evberio.Painting {
             Reg.Tileset.y = Back.color.r;
         }
         public void SetBackColor(float _gradient) {
-            Color col = new Color(_gradient, _gradient, _gradient, 1f);
-            Back.color = col;
+            Back.color = new Color(_gradient, _gradient, _gradient, 1f);
             Reg.Tileset.y = _gradient;
         }
 		private void ExportData() {
 			string nameOfData = (Reg.LevelCurrent+1).ToString() + ".xml";
-			string nameOfDataColors = (Reg.LevelCurrent+1).ToString() + "_lines.png";
+			string nameOfDataLines = (Reg.LevelCurrent+1).ToString() + "_lines.png";
 			string nameOfDataAreas = (Reg.LevelCurrent+1).ToString() + "_0.png";
 			string xmlPath = Path.Combine(Application.persistentDataPath, nameOfData);
-			string pngPath = Path.Combine(Application.persistentDataPath, nameOfDataColors);
+			string pngPathLines = Path.Combine(Application.persistentDataPath, nameOfDataLines);
 			string pngPath0 = Path.Combine(Application.persistentDataPath, nameOfDataAreas);
 			string values = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\n" + "<data width=\"" + Canvas.Xmax + "\" height=\"" + Canvas.Ymax + "\">\n";
 			int ex, ey;
@@ -663,7 +659,7 @@ namespace Evberio.Painting {
 				}
 			}
 			bytes = t.EncodeToPNG ();
-			File.WriteAllBytes (pngPath, bytes);
+			File.WriteAllBytes (pngPathLines, bytes);
 			Destroy (t);
 			Debug.Log (bytes.Length / 1024 + "Kb was saved as: " + nameOfData);
 			print ("Exporting done.");
@@ -733,7 +729,7 @@ namespace Evberio.Painting {
 
             Reg.LevelCurrent++;
 
-            GetFilledAreas();
+            InitFilledAreas();
             LoadLevel();
             ZoomCenter();
         }
@@ -781,10 +777,10 @@ namespace Evberio.Painting {
                 AddAreaToFilled(ad.id);
             }
             Canvas.WriteTexture();
-            int ca = 0, cca = 0, cp = 0, ccp = 0;
-            Canvas.FillColorsCounters(ref ca, ref cca, ref cp, ref ccp);
-            PaintUI.Self.SetProgress(ca, cca, cp, ccp);
-            if (cp == ccp) {
+            int colorDone = 0, colorAll = 0, pictureDone = 0, pictureAll = 0;
+            Canvas.FillColorsCounters(ref colorDone, ref colorAll, ref pictureDone, ref pictureAll);
+            PaintUI.Self.SetProgress(colorDone, colorAll, pictureDone, pictureAll);
+            if (pictureDone == pictureAll) {
                 OpenSummary(false, true);
             }
         }
@@ -795,9 +791,9 @@ namespace Evberio.Painting {
                 AddAreaToFilled(ad.id);
             }
             Canvas.WriteTexture();
-            int ca = 0, cca = 0, cp = 0, ccp = 0;
-            Canvas.FillColorsCounters(ref ca, ref cca, ref cp, ref ccp);
-            PaintUI.Self.SetProgress(ca, cca, cp, ccp);
+            int colorDone = 0, colorAll = 0, pictureDone = 0, pictureAll = 0;
+            Canvas.FillColorsCounters(ref colorDone, ref colorAll, ref pictureDone, ref pictureAll);
+            PaintUI.Self.SetProgress(colorDone, colorAll, pictureDone, pictureAll);
         }
 
         
@@ -806,22 +802,22 @@ namespace Evberio.Painting {
         }
 
 		private float XUnity(int _x) {
-			return (float)((_x - PaintCanvas.Self.Xmax / 2) / 100f);
+			return (_x - PaintCanvas.Self.Xmax / 2) / 100f;
 		}
 		private float YUnity(int _y) {
-			return (float)((_y - PaintCanvas.Self.Ymax / 2) / 100f);
+			return (_y - PaintCanvas.Self.Ymax / 2) / 100f;
 		}
 		private int XinSprite(float _x) {
-			return (int)Mathf.FloorToInt(_x * 100f / PaintManager.Self.ZoomCurrent + PaintCanvas.Self.Xmax / 2);
+			return Mathf.FloorToInt(_x * 100f / PaintManager.Self.ZoomCurrent + PaintCanvas.Self.Xmax / 2);
 		}
 		private int YinSprite(float _y) {
-			return (int)Mathf.FloorToInt(_y * 100f / PaintManager.Self.ZoomCurrent + PaintCanvas.Self.Ymax / 2);
+			return Mathf.FloorToInt(_y * 100f / PaintManager.Self.ZoomCurrent + PaintCanvas.Self.Ymax / 2);
 		}
 		private int XExport(float _x) {
-			return (int)Mathf.FloorToInt(_x * 100f + PaintCanvas.Self.Xmax / 2);
+			return Mathf.FloorToInt(_x * 100f + PaintCanvas.Self.Xmax / 2);
 		}
 		private int YExport(float _y) {
-			return (int)Mathf.FloorToInt(_y * 100f + PaintCanvas.Self.Ymax / 2);
+			return Mathf.FloorToInt(_y * 100f + PaintCanvas.Self.Ymax / 2);
 		}
 
 		public static PaintManager Self;
