@@ -11,7 +11,7 @@ public class BuffRocket : MonoBehaviour {
 	private int numParticlesAlive;
 	public float speed = 1f;
 
-	private List<RocketTrail> RT;
+	private List<RocketTrail> trails;
 
 	public static BuffRocket Self;
 
@@ -26,9 +26,9 @@ public class BuffRocket : MonoBehaviour {
 		ps.Emit(1);
 		ps_burst.Emit(0);
 
-		if (RT==null) {
-			RT = new List<RocketTrail>();
-			RT.Add(GetComponentInChildren<RocketTrail>(true));
+		if (trails==null) {
+			trails = new List<RocketTrail>();
+			trails.Add(GetComponentInChildren<RocketTrail>(true));
 		}
 	}
 }

@@ -48,10 +48,10 @@ public class Config : MonoBehaviour {
 			var xmlToLoad = new XmlDocument();
 			xmlToLoad.XmlResolver = null;
 			xmlToLoad.LoadXml(xmlData);
-			XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("object");
-			Points = new ImportedObject[objectIdNodes.Count];					
-			for (int i = 0; i < objectIdNodes.Count; ++i) {
-				var node = objectIdNodes[i];
+			XmlNodeList nodes = xmlToLoad.GetElementsByTagName("object");
+			Points = new ImportedObject[nodes.Count];					
+			for (int i = 0; i < nodes.Count; ++i) {
+				var node = nodes[i];
 				Points[i].x = (int)float.Parse(node.Attributes[3].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				Points[i].y = (int)float.Parse(node.Attributes[4].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}	
@@ -60,10 +60,10 @@ public class Config : MonoBehaviour {
 			xmlToLoad = new XmlDocument();
 			xmlToLoad.XmlResolver = null;
 			xmlToLoad.LoadXml(xmlData);
-			objectIdNodes = xmlToLoad.GetElementsByTagName("level");
+			nodes = xmlToLoad.GetElementsByTagName("level");
 			Tasks = new List<ImportedTask>();	
-			for (int i = 0; i < objectIdNodes.Count; ++i) {
-				var node = objectIdNodes[i];
+			for (int i = 0; i < nodes.Count; ++i) {
+				var node = nodes[i];
 				ImportedTask task = new ImportedTask();
 				task.id = node.Attributes.GetNamedItem("id")==null ? i : int.Parse(node.Attributes.GetNamedItem("id").InnerText);
 				task.type = node.Attributes.GetNamedItem("type") == null ? 0 : int.Parse(node.Attributes.GetNamedItem("type").InnerText);
@@ -91,14 +91,14 @@ public class Config : MonoBehaviour {
 		XmlDocument xmlToLoad = new XmlDocument();
 		xmlToLoad.XmlResolver = null;
 		xmlToLoad.LoadXml(xmlData);
-		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("map");
+		XmlNodeList nodes = xmlToLoad.GetElementsByTagName("map");
 
-		int tilewidth = int.Parse(objectIdNodes[0].Attributes.GetNamedItem("tilewidth").InnerText);
-		int tileheight = int.Parse(objectIdNodes[0].Attributes.GetNamedItem("tileheight").InnerText);
+		int tilewidth = int.Parse(nodes[0].Attributes.GetNamedItem("tilewidth").InnerText);
+		int tileheight = int.Parse(nodes[0].Attributes.GetNamedItem("tileheight").InnerText);
 
 
-		objectIdNodes = xmlToLoad.GetElementsByTagName("tileset");
-		foreach (XmlNode node in objectIdNodes) {
+		nodes = xmlToLoad.GetElementsByTagName("tileset");
+		foreach (XmlNode node in nodes) {
 			ImportedObject tileSet = new ImportedObject();
 			tileSet.type = int.Parse(node.Attributes.GetNamedItem("columns").InnerText);
 			if (tileSet.type == 1) {
@@ -141,13 +141,13 @@ public class Config : MonoBehaviour {
 				}
 			}
 		}
-		objectIdNodes = xmlToLoad.GetElementsByTagName("data");
-		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
-		for (int i = 0; i < targetData.Length; i++) {					
-			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
-			for (int j = 0; j < lines.Length; j++) {					
+		nodes = xmlToLoad.GetElementsByTagName("data");
+		string[] rows = nodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i < rows.Length; i++) {					
+			string[] cells = rows[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			for (int j = 0; j < cells.Length; j++) {					
 				int value;
-				if (!int.TryParse(lines[j].ToString(), out value) || value == 0)
+				if (!int.TryParse(cells[j], out value) || value == 0)
 					continue;
 				tileInfo.x = j;
 				tileInfo.y = i;
@@ -156,12 +156,12 @@ public class Config : MonoBehaviour {
 			}
 		}
 
-		targetData = objectIdNodes[1].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
-		for (int i = 0; i < targetData.Length; i++) {					
-			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
-			for (int j = 0; j < lines.Length; j++) {					
+		rows = nodes[1].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i < rows.Length; i++) {					
+			string[] cells = rows[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			for (int j = 0; j < cells.Length; j++) {					
 				int value;
-				if (!int.TryParse(lines[j].ToString(), out value) || value == 0)
+				if (!int.TryParse(cells[j], out value) || value == 0)
 					continue;
 				tileInfo.x = j;
 				tileInfo.y = i;
@@ -170,8 +170,8 @@ public class Config : MonoBehaviour {
 			}
 		}
 
-		objectIdNodes = xmlToLoad.GetElementsByTagName("object");
-		foreach (XmlNode node in objectIdNodes) {			
+		nodes = xmlToLoad.GetElementsByTagName("object");
+		foreach (XmlNode node in nodes) {			
 			tileInfo.name = GetXmlNodeAttribute(node,"name");
 			tileInfo.type = int.Parse(GetXmlNodeAttribute(node,"type"));
 			tileInfo.width = int.Parse(node.Attributes.GetNamedItem("width").InnerText);
@@ -192,11 +192,11 @@ public class Config : MonoBehaviour {
 		var xmlToLoad = new XmlDocument();
 		xmlToLoad.XmlResolver = null;
 		xmlToLoad.LoadXml(xmlData);
-		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("level");
+		XmlNodeList nodes = xmlToLoad.GetElementsByTagName("level");
 		Chapters = new List<ImportedChapter>();	
 		Tasks = new List<ImportedTask>();	
 
-		foreach (XmlNode node in objectIdNodes) {
+		foreach (XmlNode node in nodes) {
 			ImportedChapter cp = new ImportedChapter();
 			ImportedTask tsk = new ImportedTask();
 			cp.id = GetXmlNodeAttrInt(node,"id");
@@ -226,9 +226,9 @@ public class Config : MonoBehaviour {
 		var xmlToLoad = new XmlDocument();
 		xmlToLoad.XmlResolver = null;
 		xmlToLoad.LoadXml(xmlData);
-		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("area");
+		XmlNodeList nodes = xmlToLoad.GetElementsByTagName("area");
 
-		foreach (XmlNode node in objectIdNodes) {
+		foreach (XmlNode node in nodes) {
 			AreaData area = new AreaData();
 			area.id = GetXmlNodeAttrInt(node,"id");
 			area.x = GetXmlNodeAttrInt(node,"x");
@@ -265,16 +265,16 @@ public class Config : MonoBehaviour {
 			var xmlToLoad = new XmlDocument();
 			xmlToLoad.XmlResolver = null;
 			xmlToLoad.LoadXml(xmlData);
-			XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("buff");
-			Upgrades = new UpgradedObject[objectIdNodes.Count];	
-			for (int i = 0; i < objectIdNodes.Count; ++i) {
-				Upgrades[i].id = int.Parse(objectIdNodes[i].Attributes.GetNamedItem("id").InnerText);
-				Upgrades[i].name = objectIdNodes[i].Attributes.GetNamedItem("name").InnerText;
+			XmlNodeList nodes = xmlToLoad.GetElementsByTagName("buff");
+			Upgrades = new UpgradedObject[nodes.Count];	
+			for (int i = 0; i < nodes.Count; ++i) {
+				Upgrades[i].id = int.Parse(nodes[i].Attributes.GetNamedItem("id").InnerText);
+				Upgrades[i].name = nodes[i].Attributes.GetNamedItem("name").InnerText;
 				Upgrades[i].price = new int[num_price];
 				for (int j = 0; j < num_price; ++j) {
-					Upgrades[i].price[j] = int.Parse(objectIdNodes[i].Attributes.GetNamedItem("price"+(1+j)).InnerText);
+					Upgrades[i].price[j] = int.Parse(nodes[i].Attributes.GetNamedItem("price"+(1+j)).InnerText);
 				}
-				Upgrades[i].prev = objectIdNodes[i].Attributes.GetNamedItem("prev")==null ? -1 : int.Parse(objectIdNodes[i].Attributes.GetNamedItem("prev").InnerText);
+				Upgrades[i].prev = nodes[i].Attributes.GetNamedItem("prev")==null ? -1 : int.Parse(nodes[i].Attributes.GetNamedItem("prev").InnerText);
 			}	
 		}
 		catch (System.Exception ex) {
@@ -290,20 +290,20 @@ public class Config : MonoBehaviour {
 		XmlDocument xmlToLoad = new XmlDocument();
 		xmlToLoad.XmlResolver = null;
 		xmlToLoad.LoadXml(xmlData);
-		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		XmlNodeList nodes = xmlToLoad.GetElementsByTagName("data");
 		
-		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] rows = nodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
 		
-		Matrix = new int[targetData[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,targetData.Length];
+		Matrix = new int[rows[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,rows.Length];
 		SceneColors = new List<int>();
-		for (int i = 0; i < targetData.Length; i++) {		
+		for (int i = 0; i < rows.Length; i++) {		
 			
-			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] cells = rows[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
 			
-			for (int j = 0; j < lines.Length; j++) {
+			for (int j = 0; j < cells.Length; j++) {
 				
 				int value;
-				if (int.TryParse(lines[j].ToString(), out value)) {
+				if (int.TryParse(cells[j], out value)) {
 					Matrix[j,i] = value-1;
 					if (Matrix[j,i] != 0 && SceneColors.IndexOf(Matrix[j,i]) == -1)
 						SceneColors.Add(Matrix[j,i]);
@@ -320,20 +320,20 @@ public class Config : MonoBehaviour {
 		XmlDocument xmlToLoad = new XmlDocument();
 		xmlToLoad.XmlResolver = null;
 		xmlToLoad.LoadXml(xmlData);
-		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		XmlNodeList nodes = xmlToLoad.GetElementsByTagName("data");
 		
-		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] rows = nodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
 		
-		Matrix = new int[targetData[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,targetData.Length];
+		Matrix = new int[rows[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,rows.Length];
 		SceneColors = new List<int>();
-		for (int i = 0; i < targetData.Length; i++) {		
+		for (int i = 0; i < rows.Length; i++) {		
 			
-			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] cells = rows[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
 			
-			for (int j = 0; j < lines.Length; j++) {
+			for (int j = 0; j < cells.Length; j++) {
 				
 				int value;
-				if (int.TryParse(lines[j].ToString(), out value)) {
+				if (int.TryParse(cells[j], out value)) {
 					Matrix[j,i] = value-1;
 				}
 			}
@@ -348,19 +348,19 @@ public class Config : MonoBehaviour {
 		XmlDocument xmlToLoad = new XmlDocument();
 		xmlToLoad.XmlResolver = null;
 		xmlToLoad.LoadXml(xmlData);
-		XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("data");
+		XmlNodeList nodes = xmlToLoad.GetElementsByTagName("data");
 		
-		string[] targetData = objectIdNodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] rows = nodes[0].InnerText.Split(new string[]{"\r\n","\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
 		
-		_matrix = new int[targetData[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,targetData.Length];
-		for (int i = 0; i < targetData.Length; i++) {		
+		_matrix = new int[rows[0].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries).Length,rows.Length];
+		for (int i = 0; i < rows.Length; i++) {		
 			
-			string[] lines = targetData[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] cells = rows[i].Split(new string[]{","}, System.StringSplitOptions.RemoveEmptyEntries);
 			
-			for (int j = 0; j < lines.Length; j++) {
+			for (int j = 0; j < cells.Length; j++) {
 				
 				int value;
-				if (int.TryParse(lines[j].ToString(), out value)) {
+				if (int.TryParse(cells[j], out value)) {
 					_matrix[j,i] = value-1;
 				}
 			}
@@ -377,48 +377,46 @@ public class Config : MonoBehaviour {
 			xmlToLoad.LoadXml(xmlData);
 			XmlNodeList strips = xmlToLoad.GetElementsByTagName("strip");
 			Strips = new ImportedObject[strips.Count][];	
-			for (int level = 0; level < strips.Count; ++level) {
-				XmlNodeList nodes = strips[level].ChildNodes;
+			for (int stripNum = 0; stripNum < strips.Count; ++stripNum) {
+				XmlNodeList nodes = strips[stripNum].ChildNodes;
 				List<ImportedObject> res = new List<ImportedObject>();
 				for (int i = 0; i < nodes.Count; ++i) {
-					var nodetype = nodes[i].NodeType;
-					if(nodetype != XmlNodeType.Element) continue;
-					ImportedObject node;
-					node = new ImportedObject();
-					node.x = int.Parse(nodes[i].Attributes.GetNamedItem("x").InnerText);
-					node.y = int.Parse(nodes[i].Attributes.GetNamedItem("y").InnerText);
-					node.name = nodes[i].Attributes.GetNamedItem("id").InnerText;				
-					node.path = nodes[i].Attributes.GetNamedItem("path").InnerText;				
-					node.parent = nodes[i].Attributes.GetNamedItem("parent")==null ? null : nodes[i].Attributes.GetNamedItem("parent").InnerText;				
-					res.Add(node);
+					if (nodes[i].NodeType != XmlNodeType.Element) continue;
+					ImportedObject item;
+					item = new ImportedObject();
+					item.x = int.Parse(nodes[i].Attributes.GetNamedItem("x").InnerText);
+					item.y = int.Parse(nodes[i].Attributes.GetNamedItem("y").InnerText);
+					item.name = nodes[i].Attributes.GetNamedItem("id").InnerText;				
+					item.path = nodes[i].Attributes.GetNamedItem("path").InnerText;				
+					item.parent = nodes[i].Attributes.GetNamedItem("parent")==null ? null : nodes[i].Attributes.GetNamedItem("parent").InnerText;				
+					res.Add(item);
 				}
-				Strips[level] = res.ToArray();
+				Strips[stripNum] = res.ToArray();
 			}
 
 			XmlNodeList animations = xmlToLoad.GetElementsByTagName("animation");
 			Animations = new ImportedAnimation[animations.Count][];	
-			for (int level = 0; level < animations.Count; ++level) {
-				XmlNodeList nodes = animations[level].ChildNodes;
+			for (int animNum = 0; animNum < animations.Count; ++animNum) {
+				XmlNodeList nodes = animations[animNum].ChildNodes;
 				List<ImportedAnimation> res = new List<ImportedAnimation>();
 				for (int i = 0; i < nodes.Count; ++i) {
-					var nodetype = nodes[i].NodeType;
-					if(nodetype != XmlNodeType.Element) continue;
-					ImportedAnimation node;
-					node = new ImportedAnimation();
-					node.id = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("id"));
-					node.from = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("from"));
-					node.type = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("type"));
-					node.start_time = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("start_time"));
-					node.duration = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("duration"));
-					node.x = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("x"));
-					node.y = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("y"));
-					node.angle = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("angle"));
-					node.alpha = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("alpha"));
-					node.scale = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("scale"));
-					node.loop = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("loop"));
-					res.Add(node);
+					if (nodes[i].NodeType != XmlNodeType.Element) continue;
+					ImportedAnimation anim;
+					anim = new ImportedAnimation();
+					anim.id = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("id"));
+					anim.from = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("from"));
+					anim.type = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("type"));
+					anim.start_time = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("start_time"));
+					anim.duration = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("duration"));
+					anim.x = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("x"));
+					anim.y = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("y"));
+					anim.angle = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("angle"));
+					anim.alpha = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("alpha"));
+					anim.scale = NormalizeFloatAttr(nodes[i].Attributes.GetNamedItem("scale"));
+					anim.loop = NormalizeStringAttr(nodes[i].Attributes.GetNamedItem("loop"));
+					res.Add(anim);
 				}
-				Animations[level] = res.ToArray();
+				Animations[animNum] = res.ToArray();
 			}
 
 
@@ -435,10 +433,10 @@ public class Config : MonoBehaviour {
 			var xmlToLoad = new XmlDocument();
 			xmlToLoad.XmlResolver = null;
 			xmlToLoad.LoadXml(xmlData);
-			XmlNodeList objectIdNodes = xmlToLoad.GetElementsByTagName("object");
-			Cards = new ImportedObject[objectIdNodes.Count];	
-			for (int i = 0; i < objectIdNodes.Count; ++i) {
-				var node = objectIdNodes[i];
+			XmlNodeList nodes = xmlToLoad.GetElementsByTagName("object");
+			Cards = new ImportedObject[nodes.Count];	
+			for (int i = 0; i < nodes.Count; ++i) {
+				var node = nodes[i];
 				var gidnode = node.Attributes.GetNamedItem("gid");
 				var xnode = node.Attributes.GetNamedItem("x");
 				var ynode = node.Attributes.GetNamedItem("y");
@@ -478,21 +476,21 @@ public class Config : MonoBehaviour {
 		int coins = 0;
 		int c = 0;
 		ReadLevelTmx(_num_level);
-		int rowmax = Matrix.GetUpperBound(0) + 1;
-		int colmax = Matrix.GetUpperBound(1) + 1;
-		int[] space = new int[rowmax*colmax];
-		for (int j = 0; j < space.Length; ++j) {
+		int width = Matrix.GetUpperBound(0) + 1;
+		int height = Matrix.GetUpperBound(1) + 1;
+		int[] hasCoin = new int[width*height];
+		for (int j = 0; j < hasCoin.Length; ++j) {
 			int b = 0;
 			if (j == offset) {
 				offset = j + spaces;
 				b = 1;
 			}
-			space[j] = b;
+			hasCoin[j] = b;
 		}
-		foreach (int col in Matrix) {
-			if (col > 0) {
+		foreach (int color in Matrix) {
+			if (color > 0) {
 				
-				if (space[c++] == 1)
+				if (hasCoin[c++] == 1)
 					coins += ScreenMosaics.CoinsInc;
 			}
 		}

@@ -41,14 +41,14 @@ public class Loc: MonoBehaviour {
 
 	public static string GetString(string _id) {
 		CheckInit();
-		int id = StringId.IndexOf(_id);
-		return id == -1 ? string.Empty : StringTxt[id];
+		int index = StringId.IndexOf(_id);
+		return index == -1 ? string.Empty : StringTxt[index];
 	}
 
 	public static string GetStringWOR(string _id) {
 		CheckInit();
-		int id = StringId.IndexOf(_id);
-		return id == -1 ? string.Empty : StringTxt[id].Split('\r')[0];
+		int index = StringId.IndexOf(_id);
+		return index == -1 ? string.Empty : StringTxt[index].Split('\r')[0];
 	}
 
 }

@@ -194,10 +194,10 @@ public class Reg : MonoBehaviour {
         if (Camera != null) Camera.GetComponent<CameraUI>().FixAspect(true);
     }
 
-    public static IEnumerator OnChangeAspect (int _num_camera) { // Камера - объект с пробуждением сообщением на смену размера   
+    public static IEnumerator OnChangeAspect (int _num_scene) { // Камера - объект с пробуждением сообщением на смену размера   
         yield return new WaitForEndOfFrame();
-        if (SceneManager.sceneCount > _num_camera) {
-            GameObject[] roots = SceneManager.GetSceneAt(_num_camera).GetRootGameObjects();
+        if (SceneManager.sceneCount > _num_scene) {
+            GameObject[] roots = SceneManager.GetSceneAt(_num_scene).GetRootGameObjects();
             foreach (GameObject go in roots) go.SendMessage("OnChangeAspect", SendMessageOptions.DontRequireReceiver);
         }
     }
@@ -342,9 +342,9 @@ public class Reg : MonoBehaviour {
     public static bool MouseOut () {
         PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
         pointerEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-        List<RaycastResult> raysastResults = new List<RaycastResult>();
-        if (EventSystem.current != null && raysastResults != null) EventSystem.current.RaycastAll(pointerEventData, raysastResults);
-        return (raysastResults.Count > 0);
+        List<RaycastResult> raycastResults = new List<RaycastResult>();
+        if (EventSystem.current != null && raycastResults != null) EventSystem.current.RaycastAll(pointerEventData, raycastResults);
+        return (raycastResults.Count > 0);
     }
 
     #endregion
@@ -389,7 +389,7 @@ public class SaveData { // Данные сохранения
     }
 
     public void Save() {
-        string fl = Reg.Tileset.y.ToString("0.00"); float.TryParse(fl, out Reg.Tileset.y);
+        float.TryParse(Reg.Tileset.y.ToString("0.00"), out Reg.Tileset.y);
         VolumeMusic = (int)(Reg.VolumeMusic*100);
         VolumeSound = (int)(Reg.VolumeSound*100);
         Fullscreen = Reg.Fullscreen;

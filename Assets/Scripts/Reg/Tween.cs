@@ -14,8 +14,8 @@ public class Tween : MonoBehaviour {
     public static LTDescr rotateTo (GameObject _go, Vector3 _dest, float _time, float _del = 0f, LeanTweenType _ease = LeanTweenType.linear, LeanTweenType _loop = LeanTweenType.once, System.Action<float> _onUpdate = null, System.Action _onComplete = null) {
         return LeanTween.rotate(_go, _dest, _time).setDelay(_del).setEase(_ease).setLoopType(_loop).setOnUpdate(_onUpdate).setOnComplete(_onComplete);
     }
-    public static LTDescr rotate (GameObject _go, Vector3 _dest, float _add, float _time, float _del = 0f, LeanTweenType _ease = LeanTweenType.linear, LeanTweenType _loop = LeanTweenType.once, System.Action<float> _onUpdate = null, System.Action _onComplete = null) {
-        return LeanTween.rotateAround(_go, _dest, _add, _time).setDelay(_del).setEase(_ease).setLoopType(_loop).setOnUpdate(_onUpdate).setOnComplete(_onComplete);
+    public static LTDescr rotate (GameObject _go, Vector3 _axis, float _add, float _time, float _del = 0f, LeanTweenType _ease = LeanTweenType.linear, LeanTweenType _loop = LeanTweenType.once, System.Action<float> _onUpdate = null, System.Action _onComplete = null) {
+        return LeanTween.rotateAround(_go, _axis, _add, _time).setDelay(_del).setEase(_ease).setLoopType(_loop).setOnUpdate(_onUpdate).setOnComplete(_onComplete);
     }
     public static LTDescr scale (GameObject _go, Vector3 _scaleTo, float _time, float _del = 0f, LeanTweenType _ease = LeanTweenType.linear, LeanTweenType _loop = LeanTweenType.once, System.Action<float> _onUpdate = null, System.Action _onComplete = null) {
         return LeanTween.scale(_go, _scaleTo, _time).setDelay(_del).setEase(_ease).setLoopType(_loop).setOnUpdate(_onUpdate).setOnComplete(_onComplete);
