@@ -29,9 +29,9 @@ public class PanelMission : MonoBehaviour {
 		if (Reg.Missions.IndexOf(chapter.id)== -1)
 			gameObject.SetActive(false);
 
-		int idIcon = GetDialogChar(chapter.dialog);
-		if (idIcon!=-1)
-			Sprites[IdIcon].sprite = Icons[idIcon];
+		int num_char = GetDialogChar(chapter.dialog);
+		if (num_char!=-1)
+			Sprites[IdIcon].sprite = Icons[num_char];
 	}
 
 	public void SetText(string _string) {
@@ -65,7 +65,7 @@ public class PanelMission : MonoBehaviour {
 					int count = 1;
 					bool FIN = false;
 					string dialog;
-					int portret;
+					int portrait;
 					while (FIN == false) {
 
 						dialog = Loc.GetString("DIALOG_"+_num+"_"+(count++));
@@ -76,20 +76,20 @@ public class PanelMission : MonoBehaviour {
 						} 
 
 						else {
-							string[] arr2 = dialog.Split(new char[] {'(', ')'});
+							string[] pieces = dialog.Split(new char[] {'(', ')'});
 
-							if (arr2.Length == 1) {
+							if (pieces.Length == 1) {
 								return 1;
 							}
 
 
-							string[] split = arr2[1].Split('.');
-							int.TryParse (split[0], out portret);
-							if (portret-- < 0)
-								portret=0;
+							string[] ids = pieces[1].Split('.');
+							int.TryParse (ids[0], out portrait);
+							if (portrait-- < 0)
+								portrait=0;
 
-							if (portret != 0) {
-								return portret-1;
+							if (portrait != 0) {
+								return portrait-1;
 							}
 						}
 					}

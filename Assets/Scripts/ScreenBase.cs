@@ -133,9 +133,9 @@ public class ScreenBase : MonoBehaviour {
     }
 
     if (ColliderGroup != null) {
-      foreach (Collider2D sp in ColliderGroup) {
-        if (sp != null) {
-          sp.enabled = _active;
+      foreach (Collider2D col in ColliderGroup) {
+        if (col != null) {
+          col.enabled = _active;
         }
       }
     }

@@ -69,7 +69,7 @@ public class InSceneFree : MonoBehaviour {
     }
 
     if (Reg.LevelCurrent < Reg.LevelMax) {
-      CurrentPage = Mathf.FloorToInt(Reg.LevelCurrent / PicsOnPage);
+      CurrentPage = Reg.LevelCurrent / PicsOnPage;
     }
 
     LockedPage = NumPages;
@@ -83,7 +83,7 @@ public class InSceneFree : MonoBehaviour {
     p = PointsOnPage(CurrentPage, PicsOnPage);
 
     if (Reg.MasterEdit) {
-      CurrentPage = Mathf.FloorToInt(Reg.LevelCurrent / PicsOnPage);
+      CurrentPage = Reg.LevelCurrent / PicsOnPage;
     }
 
     PlacePoints();
@@ -116,8 +116,7 @@ public class InSceneFree : MonoBehaviour {
   }
 
   public IEnumerator CPlacePage(int _num) {
-    List<SpriteButtonFrame> Page = new List<SpriteButtonFrame>();
-    Pages[_num] = Page;
+    Pages[_num] = new List<SpriteButtonFrame>();
 
     for (int i = 0; i < PicsOnPage; i++) {
       PlaceFrame(_num, i);
@@ -126,8 +125,7 @@ public class InSceneFree : MonoBehaviour {
   }
 
   void PlacePage(int _num, bool _use_coroutine) {
-    List<SpriteButtonFrame> Page = new List<SpriteButtonFrame>();
-    Pages[_num] = Page;
+    Pages[_num] = new List<SpriteButtonFrame>();
     for (int i = 0; i < PicsOnPage; i++) {
       PlaceFrame(_num, i, _use_coroutine);
     }
@@ -181,17 +179,17 @@ public class InSceneFree : MonoBehaviour {
   }
 
   void PlacePoints() {
-    float x = 4f; 
-    float shift_x = x / (NumPages - 1);
+    float width = 4f; 
+    float shift_x = width / (NumPages - 1);
 
     Points = new List<PaintPoint>();
 
     for (int i = 0; i < NumPages; i++) {
-      PaintPoint p = i == 0 ? ButtonPoint : (PaintPoint)Instantiate(ButtonPoint, ButtonPoint.transform.parent);
+      PaintPoint p = i == 0 ? ButtonPoint : Instantiate(ButtonPoint, ButtonPoint.transform.parent);
       p.StartEx(i, false);
 
       p.transform.position = new Vector3(
-        i * shift_x - 0.5f * x,
+        i * shift_x - 0.5f * width,
         p.transform.position.y,
         p.transform.position.z
       );

@@ -181,10 +181,10 @@ public class InSceneShop : MonoBehaviour {
   int GetUpdatingQuad() {
     for ( int i = NumBuffs; i < Config.Upgrades.Length; i++) {
       if (Reg.Upgrades[i] == 0) {
-        return (int)Mathf.Floor((i - NumBuffs) / NumInQuad);
+        return (i - NumBuffs) / NumInQuad;
       }
     }
-    return (int)Mathf.Floor((Config.Upgrades.Length - NumBuffs - 1) / NumInQuad);
+    return (Config.Upgrades.Length - NumBuffs - 1) / NumInQuad;
   }
 
   void BuyBonus(int _num_buff) {
@@ -340,9 +340,9 @@ public class InSceneShop : MonoBehaviour {
   public static bool IsUpgradeBuffs() {
     bool is_available = false;
     for (int j = 0; j < 4; j++) {
-      int price_index = (Reg.Upgrades[j] < 2) ? Reg.Upgrades[j] + 1 : Reg.Upgrades[j];
+      int price_index = (Reg.Upgrades[j] < NumBuffUpgrades) ? Reg.Upgrades[j] + 1 : Reg.Upgrades[j];
       int price = Config.Upgrades[j].price[price_index];  // следующая цена
-      if (price != 0 && price <= Reg.Coins.x && Reg.Upgrades[j] < 2) {
+      if (price != 0 && price <= Reg.Coins.x && Reg.Upgrades[j] < NumBuffUpgrades) {
         is_available = true;
       }
     }

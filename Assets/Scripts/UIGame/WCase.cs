@@ -22,7 +22,7 @@ public class WCase : WBase
         base.Start();
 
         // find items shown in list of all items
-        Case.gameObject.GetComponentsInChildren<Image>(Items);
+        Case.GetComponentsInChildren<Image>(Items);
         Items.RemoveAt(0);
 
         // set invisible not found items
@@ -66,8 +66,7 @@ public class WCase : WBase
     // floating description window
     void DragDesc()
     {
-        Vector2 v = (Vector2)Reg.Camera.ScreenToWorldPoint(Input.mousePosition) + new Vector2(1.5f, -1.5f);
-        Desc.transform.position = v;
+        Desc.transform.position = (Vector2)Reg.Camera.ScreenToWorldPoint(Input.mousePosition) + new Vector2(1.5f, -1.5f);
     }
 
     /* update */

@@ -68,15 +68,15 @@ public class WDialog : MonoBehaviour
             {
                 texts.Add(s);
                 int c;  // char number
-                string[] x = s.Split('(', ')');
-                if(x.Length == 1)
+                string[] pieces = s.Split('(', ')');
+                if(pieces.Length == 1)
                 {
                     c = 2;  // no char data
                 }
                 else
                 {
-                    string[] y = x[1].Split('.');
-                    Int32.TryParse(y[0], out c);
+                    string[] ids = pieces[1].Split('.');
+                    Int32.TryParse(ids[0], out c);
                 }
                 // special case: no char
                 if(--c < 0)
@@ -128,12 +128,12 @@ public class WDialog : MonoBehaviour
         Reg.PlaySound("snd_click");
         if(++num_reply < texts.Count)
         {
-            string[] s = texts[num_reply].Split('(', ')');
-            string[] x = (s.Length == 1 ? "2" : s[1]).Split('.'); // no char data: as LoadDialog
+            string[] pieces = texts[num_reply].Split('(', ')');
+            string[] ids = (pieces.Length == 1 ? "2" : pieces[1]).Split('.'); // no char data: as LoadDialog
             int c;
             int p;
-            Int32.TryParse(x[0], out c);
-            Int32.TryParse(x.Length > 1 ? x[1] : null, out p);
+            Int32.TryParse(ids[0], out c);
+            Int32.TryParse(ids.Length > 1 ? ids[1] : null, out p);
             // special case: no char
             if(--c < 0)
             {
@@ -142,7 +142,7 @@ public class WDialog : MonoBehaviour
             int other = (c == CharsI[0]) ? CharsI[1] : CharsI[0];
             SelectChar(c, p, true);
             SelectChar(other, 0, false);
-            Reply.text = s[s.Length - 1];
+            Reply.text = pieces[pieces.Length - 1];
         }
         else
         {
@@ -200,12 +200,12 @@ public class WDialog : MonoBehaviour
         if(_char == null)
             return;
         float scale = 0.85f + 0.05f * _value;
-        float color = 0.9f + 0.1f * _value;
+        float shade = 0.9f + 0.1f * _value;
         _char.transform.localScale = new Vector3(scale, scale, 1.0f);
         Image[] images = _char.GetComponentsInChildren<Image>();
         foreach(Image im in images)
         {
-            im.color = new Color(color, color, color, im.color.a);
+            im.color = new Color(shade, shade, shade, im.color.a);
         }
     }
 

@@ -33,8 +33,7 @@ public class WEdit : WBase
         {
             if(File.Exists(Path.Combine(Saver.MySavingPath, Reg.SaveFileName + i + ".sav")))
             {
-                SaveData tmpData = Saver.Load<SaveData>(Reg.SaveFileName + i);
-                Names.Add(tmpData.PlayerName);
+                Names.Add(Saver.Load<SaveData>(Reg.SaveFileName + i).PlayerName);
             }
         }
 
@@ -67,9 +66,7 @@ public class WEdit : WBase
         Font myFont = Editor.textComponent.font;
         CharacterInfo characterInfo = new CharacterInfo();
 
-        char[] charArr = message.ToCharArray();
-
-        foreach(char c in charArr)
+        foreach(char c in message.ToCharArray())
         {
             myFont.GetCharacterInfo(c, out characterInfo, myFont.fontSize);
             width += characterInfo.advance;
@@ -81,8 +78,7 @@ public class WEdit : WBase
     // binded event: create profile with entered name
     public void CreateProfile()
     {
-        SaveData _data = new SaveData(Names.Count, Editor.text);
-        Saver.Save(_data, Reg.SaveFileName + Names.Count);
+        Saver.Save(new SaveData(Names.Count, Editor.text), Reg.SaveFileName + Names.Count);
     }
 
     // apply restrictions (number of symbols)

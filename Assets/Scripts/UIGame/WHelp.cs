@@ -110,9 +110,9 @@ public class WHelp : WBase
         }
                 
         // check bounds
-        Button[] buttons = window.GetComponentsInChildren<Button>(true);
-        buttons[0].interactable = (CurrentPage == 0) ? false : true;
-        buttons[1].interactable = (CurrentPage == NumPages - 1) ? false : true;
+        Button[] arrows = window.GetComponentsInChildren<Button>(true);
+        arrows[0].interactable = (CurrentPage == 0) ? false : true;
+        arrows[1].interactable = (CurrentPage == NumPages - 1) ? false : true;
     }
 
     // when page out of eyesight
