@@ -44,13 +44,13 @@ namespace Tests {
             Host.Wait(3);
             Assert.Equal(5, Opened.Length);
             Assert.True(Opened.All(c => c.ColorId == 2) && Opened.Any(c => c.x == 0 && c.y == 2));
-            Assert.True(Buff(0).Charged && Buff(2).Charged && Buff(3).Charged);
+            Assert.True(Buff(0).Charging && Buff(2).Charging && Buff(3).Charging);
             Bonus(0);   // charging: nothing
             Host.Wait(2);
             Assert.Equal(5, Opened.Length);
             Host.Wait(56);   // the dog's cooldown, 60 s
-            Assert.False(Buff(0).Charged);
-            Assert.True(Buff(2).Charged);
+            Assert.False(Buff(0).Charging);
+            Assert.True(Buff(2).Charging);
             Bonus(0);
             Host.Wait(2);
             Assert.Equal(6, Opened.Length);

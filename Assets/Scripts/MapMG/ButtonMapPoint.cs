@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class ButtonMapPoint : SpriteButton {
-	TextMesh num;
+	TextMesh labelNum;
 
 	public ButtonMapPoint () {
 	
@@ -10,7 +10,7 @@ public class ButtonMapPoint : SpriteButton {
 	protected override void Awake () {
 		base.Awake();
 
-		num = GetComponentInChildren<TextMesh>();
+		labelNum = GetComponentInChildren<TextMesh>();
 		ScaleMax = 1.2f;
 		index_over = index_down = 0;
 		frames_in_pack = 1;
@@ -19,10 +19,10 @@ public class ButtonMapPoint : SpriteButton {
 
 	public int Num {
 		get {
-			return int.Parse(num.text);
+			return int.Parse(labelNum.text);
 		}
 		set {
-			num.text = value.ToString();
+			labelNum.text = value.ToString();
 		}
 	}
 

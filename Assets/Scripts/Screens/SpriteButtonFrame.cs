@@ -45,7 +45,7 @@ public class SpriteButtonFrame : SpriteButton
 	
 	private List<int> FilledAreas;
 	
-	protected new void Start()
+	protected void Start()
     {
 		index_down = 1;
 		frames_in_pack = 2;
@@ -124,13 +124,13 @@ public class SpriteButtonFrame : SpriteButton
 
     private bool PaintPrepare(int _num)
     {
-        string file_path = System.IO.Path.Combine(Application.streamingAssetsPath, "painter/levels/"+(_num+1).ToString()+"_2.png");
-        string file_path2 = System.IO.Path.Combine(Application.streamingAssetsPath, "painter/levels/"+(_num+1).ToString()+"_3.png");
+        string data_path = System.IO.Path.Combine(Application.streamingAssetsPath, "painter/levels/"+(_num+1).ToString()+"_2.png");
+        string color_path = System.IO.Path.Combine(Application.streamingAssetsPath, "painter/levels/"+(_num+1).ToString()+"_3.png");
 
-        if (System.IO.File.Exists(file_path) && System.IO.File.Exists(file_path2))
+        if (System.IO.File.Exists(data_path) && System.IO.File.Exists(color_path))
         {
-            DData = System.IO.File.ReadAllBytes(file_path);
-            DColor = System.IO.File.ReadAllBytes(file_path2);
+            DData = System.IO.File.ReadAllBytes(data_path);
+            DColor = System.IO.File.ReadAllBytes(color_path);
             
             TData = new Texture2D(0, 0);            
             TColor = new Texture2D(0, 0);
@@ -169,7 +169,7 @@ public class SpriteButtonFrame : SpriteButton
         
         for(int i = 0; i < size; i++)
         {
-            c = (Color)PixelsCol[i];
+            c = PixelsCol[i];
             if(c != Color.clear)
             {
                 bw = (c.r + c.g + c.b)/3f;
@@ -224,7 +224,7 @@ public class SpriteButtonFrame : SpriteButton
     }    
     private void SetColorPixel(int _num, int _x, int _y)
     {
-        Color32 pFill = (Color32)TData.GetPixel(_x, _y);
+        Color32 pFill = TData.GetPixel(_x, _y);
         
         var idFill = pFill.r + pFill.g * 255;
         
@@ -265,8 +265,8 @@ public class SpriteButtonFrame : SpriteButton
             
             for(int i = 0; i < lines.Length; i++)
             {
-                string length = lines[i].Replace(">", " />");
-                XMLTag xml = XML.parseAsXML(length);
+                string line = lines[i].Replace(">", " />");
+                XMLTag xml = XML.parseAsXML(line);
                 
                 if(xml.name == "data" && image_width == 0f && image_height == 0f)
                 {                    
@@ -340,7 +340,7 @@ public class SpriteButtonFrame : SpriteButton
         {
             for(int j = y; j <= y+h; j++)
             {
-                p = (Color32)TData.GetPixel(i, j);
+                p = TData.GetPixel(i, j);
                 var idFill = p.r + p.g * 255;
                 
                 if(id == idFill)

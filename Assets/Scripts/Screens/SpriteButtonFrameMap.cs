@@ -41,7 +41,7 @@ public class SpriteButtonFrameMap : SpriteButton
 	private int levelNum = 0;
 	public Action AfterStars = null;
 
-	protected new void Start()
+	protected void Start()
     {
 		index_down = 1;
 		frames_in_pack = 2;

@@ -28,8 +28,7 @@ public class SliderHandler : MonoBehaviour, UnityEngine.EventSystems.IPointerEnt
 	
 	void Update () {
 		if (name == "SliderZoom" && IsMouseOver && Input.GetAxis("Mouse ScrollWheel") != 0) {
-			float v = Input.GetAxis("Mouse ScrollWheel") * 1.5f;
-			PaintManager.Self.Zoom(v, 0);
+			PaintManager.Self.Zoom(Input.GetAxis("Mouse ScrollWheel") * 1.5f, 0);
 		}
 	}
 }

@@ -15,7 +15,7 @@ public class SpriteButtonBuff : SpriteButtonNew {
 		ProgressLock = 6;
 
 	int CropValue;
-	bool charged;
+	bool charging;
 
 	SpriteRenderer[] Sprites;
 	Texture2D Texture;
@@ -49,7 +49,7 @@ public class SpriteButtonBuff : SpriteButtonNew {
 		Sprites[ProgressBar].transform.localPosition = new Vector3(0, -(TRect.height * 0.005f));
 
 		onUp = BNames[(int)BuffType];
-		Charged = Reg.ExpertMode;
+		Charging = Reg.ExpertMode;
 		ChargeAdd = 0;
         AwakeEx();
     }
@@ -57,19 +57,19 @@ public class SpriteButtonBuff : SpriteButtonNew {
 	public void Buy () {
 	}
 
-	public bool Charged {
+	public bool Charging {
 		get {
-			return charged;
+			return charging;
 		}
 		set {
-			charged = value;
+			charging = value;
 			for (int i = ProgressDark; i <= ProgressLock; i++)
-				Sprites[i].gameObject.SetActive(charged);
+				Sprites[i].gameObject.SetActive(charging);
 		}
 	}
 
 	public void Recharge () {
-		Charged = true;
+		Charging = true;
 		ChargeAdd = CropValue = 0;
 		LeanTween.cancel(Sprites[ProgressBar].gameObject);
 		LeanTween.value(Sprites[ProgressBar].gameObject, 0, 1, BuffsCooldowns[(int)BuffType]).setOnUpdate(CropTexture).setOnComplete(Ready);
@@ -77,7 +77,7 @@ public class SpriteButtonBuff : SpriteButtonNew {
 
 	public void Ready () {
 		LeanTween.cancel(Sprites[ProgressBar].gameObject);
-		Charged = false;
+		Charging = false;
 		ChargeAdd = 0;
 		Fire();
 	}
@@ -87,16 +87,16 @@ public class SpriteButtonBuff : SpriteButtonNew {
 			Reg.PlaySound("snd_bonus_charged");
 			Ready();
 		} else {
-			int _value1 = (int)(active_height - active_height * (_value + ChargeAdd));
-			if (_value1 != CropValue) {
-				CropValue = _value1;
+			int height = (int)(active_height - active_height * (_value + ChargeAdd));
+			if (height != CropValue) {
+				CropValue = height;
 				Sprites[ProgressBar].sprite = Sprite.Create(Texture, new Rect(TRect.x, TRect.y, TRect.width, CropValue), new Vector2(0.5f, 0));
 			}
 		}
 	}
 
 	protected override void RunOnUp () {
-		if (Charged)
+		if (Charging)
 			return;
 		base.RunOnUp();
 	}

@@ -22,10 +22,6 @@ public class RocketTrail : MonoBehaviour {
     {
         ps = GetComponentsInChildren<ParticleSystem>();
         sprite = GetComponentInChildren<SpriteRenderer>();
-        if (!GetComponent<Transform>())
-        {
-            Transform _ = GetComponent<Transform>();
-        }
     }
 
     public void Go(Vector3 _src, Vector3 _dst, Sprite _sprite, System.Action _on_finish) {

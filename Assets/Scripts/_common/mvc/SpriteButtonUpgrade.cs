@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class SpriteButtonUpgrade : SpriteButtonNew {
 
-    protected new void Awake() {
+    protected void Awake() {
         indexBase = 1;
         indexLight = 2;
         indexDark = 3;
